@@ -1,0 +1,73 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Hides jump tutorial prompt when player performs a jump.
+/// </summary>
+public class TriggerTutorialJump : MonoBehaviour
+{
+    [SerializeField] private TutorialPrompt prompt;
+    [SerializeField] private float waitTime;
+    private bool triggered = false;
+    private Coroutine spawnCorr = null;
+    private bool promptActive = false;
+
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+        if (triggered)
+        {
+            if (Player.Instance.pc.Main.Jump.WasPerformedThisFrame() == true)
+            {
+                // If they haven't seen it already, cancel coroutine before it spawns
+                if (spawnCorr != null)
+                {
+                    StopCoroutine(spawnCorr);
+                }
+
+                // If it has been spawned already, despawn it
+                if (promptActive)
+                {
+                    prompt.TogglePrompt(false);
+                }
+
+                // Despawn this too
+                GetComponent<BoxCollider2D>().enabled = false;
+            }
+        }
+    }
+
+    private IEnumerator SpawnPrompt()
+    {
+        yield return new WaitForSeconds(waitTime);
+        promptActive = true;
+        prompt.TogglePrompt(true);
+        waitTime = 0.0f;
+    }
+
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.CompareTag("Player"))
+        {
+            spawnCorr = StartCoroutine(SpawnPrompt());
+            triggered = true;
+        }
+    }
+
+    private void OnTriggerExit2D(Collider2D collision)
+    {
+        if (collision.CompareTag("Player"))
+        {
+            // If player leaves before spawning the prompt, despawn coroutine
+            if (spawnCorr != null)
+            {
+                StopCoroutine(spawnCorr);
+            }
+            prompt.TogglePrompt(false);
+            triggered = false;
+        }
+    }
+}
