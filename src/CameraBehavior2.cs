@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using Up.Utils;
 
 public class CameraBehavior2 : MonoBehaviour
 {

@@ -79,7 +79,7 @@ public class CompletionTimer : MonoBehaviour
     }
 
 
-    public void ToggleSlide(bool in_, float delay)
+    public void ToggleSlide(bool in_, float delay = 0f)
     {
         if (hideUI) { return; }
 

@@ -1,17 +1,26 @@
-using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
 
-public class SwingBehavior : MonoBehaviour
+public class Swing : MonoBehaviour
 {
-    public static SwingBehavior Instance { get; private set; } 
+    public static Swing Instance { get; private set; } 
+
+    //Raised on latching (current and last are the new point) and on letting go (current is null)
+    public delegate void Latched(bool latched, GrapplePoint current, GrapplePoint last);
+    public static event Latched OnLatched;
 
     [SerializeField] private float pullFactor = 1, initialAccelerationFactor = 500, epsilon = 0.01f;
     [Range(0,1)][SerializeField] private float diminishingAccCoefficient = 1;
+    //Pumping: holding a direction pushes the swing that way until held for maxHoldTime
+    [SerializeField] private float swingInputAcceleration = 150, maxHoldTime = 0.5f;
+    //Cap on the swing's angular speed, raised by UpVelocityCaps (RampUp)
+    [SerializeField] private float maxSwingVelocity = 250, raisedMaxSwingVelocity = 400;
 
     private PlayerControl pc;
     private Rigidbody2D playerRb;
 
     public bool isSwinging { get; private set; }
+    public bool exceededHoldTimeL { get; private set; }
+    public bool exceededHoldTimeR { get; private set; }
     private GrapplePoint currentGrapplePoint;
     private float distanceFromPoint, theta, manipulatedAccerlationFactor;
 
@@ -23,6 +32,9 @@ public class SwingBehavior : MonoBehaviour
     private float previousAngularVel;
     private float timer;
     private float playerInput;
+    private float initialGravitationalForce;
+    private bool launching;
+    private bool velocityCapsRaised;
 
     private void Awake()
     {
@@ -40,15 +52,28 @@ public class SwingBehavior : MonoBehaviour
         pc = Player.Instance.pc;
         playerRb = Player.Instance.GetComponent<Rigidbody2D>();
         manipulatedAccerlationFactor = initialAccelerationFactor;
+        initialGravitationalForce = gravitationalForce;
     }
 
     private void Update()
     {
         if (isSwinging)
         {
+            //A hit lets go of the swing, a jump launches off it
+            if (Player.Instance.playerIsHit)
+            {
+                LetGo(false);
+                return;
+            }
+            if (pc.Main.Jump.WasPressedThisFrame())
+            {
+                LetGo(true);
+                return;
+            }
+
             float previousTheta = theta;
 
-            Swing();
+            SwingInput();
             Pull();
             Gravity();
 
@@ -61,6 +86,10 @@ public class SwingBehavior : MonoBehaviour
                 float y = currentGrapplePoint.transform.position.y + Mathf.Sin(-1.57079633f) * distanceFromPoint;
                 Player.Instance.transform.position = new Vector2(x, y);
             }
+        }
+        else if (launching && Player.Instance.Grounded())
+        {
+            launching = false;
         }
     }
 
@@ -100,6 +129,78 @@ public class SwingBehavior : MonoBehaviour
         distanceFromPoint = direction.magnitude;
         theta = DetermineAngle();
         manipulatedAccerlationFactor = initialAccelerationFactor;
+
+        //Every latch starts from rest at the latch point, as a peak
+        gravitationalForce = gravitationalForceLastFrame = initialGravitationalForce;
+        launching = false;
+        playerInput = 0;
+        timer = 0;
+        exceededHoldTimeL = exceededHoldTimeR = false;
+
+        PlayerArt.Instance.PlaySwing();
+
+        if (OnLatched != null)
+            OnLatched(true, currentGrapplePoint, currentGrapplePoint);
+    }
+
+    //Lets go of the grapple point; when launched the player keeps the swing's velocity
+    private void LetGo(bool launch)
+    {
+        GrapplePoint lastGrapplePoint = currentGrapplePoint;
+
+        isSwinging = false;
+        Player.Instance.pc.Main.Swing.Disable();
+        Player.Instance.pc.Main.Pull.Disable();
+
+        if (launch)
+        {
+            Player.Instance.pc.Main.Movement.Enable();
+
+            //Tangential velocity: angular speed (counterclockwise positive) times the radius
+            float angularVel = (onLeftWhenPeaked ? gravitationalForce : -gravitationalForce) * 0.017453292f;
+            Vector2 tangent = new Vector2(-Mathf.Sin(theta * 0.017453292f), Mathf.Cos(theta * 0.017453292f));
+            playerRb.velocity = tangent * angularVel * distanceFromPoint;
+            launching = true;
+        }
+
+        currentGrapplePoint = null;
+        exceededHoldTimeL = exceededHoldTimeR = false;
+
+        if (OnLatched != null)
+            OnLatched(false, null, lastGrapplePoint);
+    }
+
+    public bool CurrentlyLaunching()
+    {
+        return launching;
+    }
+
+    public GrapplePoint GetCurrentGrapplePoint()
+    {
+        return currentGrapplePoint;
+    }
+
+    public void UpVelocityCaps()
+    {
+        velocityCapsRaised = true;
+    }
+
+    public void RevertVelocityCaps()
+    {
+        velocityCapsRaised = false;
+    }
+
+    //Sets the swing's angular velocity, positive to the right
+    public void SetVelocity(float velocity)
+    {
+        //onLeftWhenPeaked holds the direction: swinging from the left peak moves right
+        onLeftWhenPeaked = velocity >= 0;
+        gravitationalForce = gravitationalForceLastFrame = Mathf.Abs(velocity);
+    }
+
+    public void SetAcceleration(float acceleration)
+    {
+        manipulatedAccerlationFactor = acceleration;
     }
 
 
@@ -133,6 +234,9 @@ public class SwingBehavior : MonoBehaviour
             manipulatedAccerlationFactor /= 1 + diminishingAccCoefficient;
         }
 
+        float maxVelocity = velocityCapsRaised ? raisedMaxSwingVelocity : maxSwingVelocity;
+        gravitationalForce = Mathf.Clamp(gravitationalForce, -maxVelocity, maxVelocity);
+
         if (onLeftWhenPeaked)
             theta += gravitationalForce * Time.deltaTime;
         else
@@ -145,14 +249,34 @@ public class SwingBehavior : MonoBehaviour
         gravitationalForceLastFrame = gravitationalForce;
     }
 
-    private void Swing()
+    private void SwingInput()
     {
-        float input = pc.Main.Swing.ReadValue<float>();
+        float input = Player.NormalizeInput(pc.Main.Swing.ReadValue<float>());
 
-        if (pc.Main.Swing.WasPerformedThisFrame())
+        //Releasing or changing the direction starts the hold time over
+        if (input != playerInput)
         {
-            playerInput += 100;
+            playerInput = input;
+            timer = 0;
+            exceededHoldTimeL = exceededHoldTimeR = false;
         }
+
+        if (input == 0)
+            return;
+
+        timer += Time.deltaTime;
+        if (timer > maxHoldTime)
+        {
+            if (input < 0)
+                exceededHoldTimeL = true;
+            else
+                exceededHoldTimeR = true;
+            return;
+        }
+
+        //Pump: accelerate the swing in the input's direction
+        float velocity = onLeftWhenPeaked ? gravitationalForce : -gravitationalForce;
+        SetVelocity(velocity + input * swingInputAcceleration * Time.deltaTime);
     }
 
     private void Pull()
