@@ -52,6 +52,12 @@ namespace UnityEngine
             }
         }
 
+        // Looks an object up by name as the editor's hierarchy shows it, inactive ones included.
+        public static GameObject Find(string name)
+        {
+            return gameObjects.Find(go => !go.destroyed && go.name == name);
+        }
+
         public static GameObject MakePrefab(GameObject go)
         {
             go.isPrefab = true;

@@ -1,0 +1,47 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The game is full of singletons and statics: its tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from a fresh host with the example's scenes and no saved files.
+public abstract class GameTest
+{
+    protected GameTest()
+    {
+        Host.Reset();
+        Scenes.RegisterAll();
+        foreach (string file in Directory.GetFiles(Application.persistentDataPath, "*.json")) File.Delete(file);
+        StoredValues.levelNumber = 1;
+        StoredValues.ResetRelativeValues();
+        StoredValues.currentOptions = StoredValues.defaultOptions;
+    }
+
+    protected static void Load(string scene, float seconds = 0.1f)
+    {
+        SceneManager.LoadScene(scene);
+        Host.Run(seconds);
+    }
+
+    protected static GameObject Named(string name) { return Host.Find(name); }
+
+    protected static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+    protected static void Tap(Key key)
+    {
+        Host.Press(key);
+        Host.Step();
+        Host.Release(key);
+        Host.Step();
+    }
+
+    protected static void Hold(Key key, float seconds)
+    {
+        Host.Press(key);
+        Host.Run(seconds);
+        Host.Release(key);
+    }
+}
