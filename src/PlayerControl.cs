@@ -20,18 +20,7 @@ public class PlayerControl : IDisposable
         m_Main = asset.AddActionMap("Main");
 
         m_Main_Movement = m_Main.AddAction("Movement", InputActionType.Value);
-        m_Main_Movement.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Keyboard>/a", "Keyboard")
-            .With("Positive", "<Keyboard>/d", "Keyboard");
-        m_Main_Movement.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Keyboard>/leftArrow", "Keyboard")
-            .With("Positive", "<Keyboard>/rightArrow", "Keyboard");
-        m_Main_Movement.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Gamepad>/leftStick/left", "Controller")
-            .With("Positive", "<Gamepad>/leftStick/right", "Controller");
-        m_Main_Movement.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Gamepad>/dpad/left", "Controller")
-            .With("Positive", "<Gamepad>/dpad/right", "Controller");
+        AddAxis(m_Main_Movement, "a", "d", "leftArrow", "rightArrow", "left", "right");
 
         m_Main_Jump = m_Main.AddAction("Jump", InputActionType.Button);
         m_Main_Jump.AddBinding("<Keyboard>/space").WithGroup("Keyboard");
@@ -48,33 +37,11 @@ public class PlayerControl : IDisposable
         m_Main_Whip.AddBinding("<Gamepad>/buttonWest").WithGroup("Controller");
 
         m_Main_Swing = m_Main.AddAction("Swing", InputActionType.Value);
-        m_Main_Swing.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Keyboard>/a", "Keyboard")
-            .With("Positive", "<Keyboard>/d", "Keyboard");
-        m_Main_Swing.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Keyboard>/leftArrow", "Keyboard")
-            .With("Positive", "<Keyboard>/rightArrow", "Keyboard");
-        m_Main_Swing.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Gamepad>/leftStick/left", "Controller")
-            .With("Positive", "<Gamepad>/leftStick/right", "Controller");
-        m_Main_Swing.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Gamepad>/dpad/left", "Controller")
-            .With("Positive", "<Gamepad>/dpad/right", "Controller");
+        AddAxis(m_Main_Swing, "a", "d", "leftArrow", "rightArrow", "left", "right");
 
         // Pull in (shorter rope) is negative, let out is positive
         m_Main_Pull = m_Main.AddAction("Pull", InputActionType.Value);
-        m_Main_Pull.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Keyboard>/w", "Keyboard")
-            .With("Positive", "<Keyboard>/s", "Keyboard");
-        m_Main_Pull.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Keyboard>/upArrow", "Keyboard")
-            .With("Positive", "<Keyboard>/downArrow", "Keyboard");
-        m_Main_Pull.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Gamepad>/leftStick/up", "Controller")
-            .With("Positive", "<Gamepad>/leftStick/down", "Controller");
-        m_Main_Pull.AddCompositeBinding("1DAxis")
-            .With("Negative", "<Gamepad>/dpad/up", "Controller")
-            .With("Positive", "<Gamepad>/dpad/down", "Controller");
+        AddAxis(m_Main_Pull, "w", "s", "upArrow", "downArrow", "up", "down");
 
         // Pause
         m_Pause = asset.AddActionMap("Pause");
@@ -82,6 +49,23 @@ public class PlayerControl : IDisposable
         m_Pause_Pause = m_Pause.AddAction("Pause", InputActionType.Button);
         m_Pause_Pause.AddBinding("<Keyboard>/escape").WithGroup("Keyboard");
         m_Pause_Pause.AddBinding("<Gamepad>/start").WithGroup("Controller");
+    }
+
+    // A 1D axis on two pairs of keys, the left stick and the d-pad
+    private static void AddAxis(InputAction action, string key1, string key2, string arrow1, string arrow2, string pad1, string pad2)
+    {
+        action.AddCompositeBinding("1DAxis")
+            .With("Negative", "<Keyboard>/" + key1, "Keyboard")
+            .With("Positive", "<Keyboard>/" + key2, "Keyboard");
+        action.AddCompositeBinding("1DAxis")
+            .With("Negative", "<Keyboard>/" + arrow1, "Keyboard")
+            .With("Positive", "<Keyboard>/" + arrow2, "Keyboard");
+        foreach (string control in new[] { "leftStick", "dpad" })
+        {
+            action.AddCompositeBinding("1DAxis")
+                .With("Negative", "<Gamepad>/" + control + "/" + pad1, "Controller")
+                .With("Positive", "<Gamepad>/" + control + "/" + pad2, "Controller");
+        }
     }
 
     public void Dispose()
