@@ -149,6 +149,9 @@ namespace UnityEngine
             Physics2D.Reset();
             Random.Reset();
             Application.quitRequested = false;
+            Screen.SetResolution(1920, 1080, true);
+            Cursor.lockState = CursorLockMode.None;
+            Cursor.visible = true;
         }
 
         // Unity's serializer leaves no serialized field null: strings, arrays, lists, events, curves and serializable classes exist.
