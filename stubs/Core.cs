@@ -307,7 +307,6 @@ namespace UnityEngine
         }
 
         public Vector3 up { get { return Rotate(Vector3.up, worldAngle); } }
-        public Vector3 right { get { return Rotate(Vector3.right, worldAngle); } }
 
         public Vector3 TransformPoint(Vector3 point)
         {
