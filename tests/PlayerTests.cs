@@ -1,0 +1,393 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
+using Xunit;
+
+// Jobs 9-13: running, jumping, the whip, swinging, grapple mechanisms and platforms, on Level1.
+public class PlayerTests : GameTest
+{
+    static Rigidbody2D Body { get { return Player.Instance.GetComponent<Rigidbody2D>(); } }
+
+    static GameObject Obj(string name, float x, float y, Transform parent = null)
+    {
+        return Scenes.Obj(name, new Vector2(x, y), parent);
+    }
+
+    static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false, int layer = 0)
+    {
+        go.layer = layer;
+        return Scenes.Add<BoxCollider2D>(go, ("size", new Vector2(w, h)), ("isTrigger", trigger));
+    }
+
+    static float Gravitational() { return Host.Get<float>(Swing.Instance, "gravitationalForce"); }
+
+    static float Distance() { return Host.Get<float>(Swing.Instance, "distanceFromPoint"); }
+
+    // The proven timing: from x 12 a running jump, the whip 0.25 s in latches onto "GrapplePoint".
+    static void Latch()
+    {
+        Player.Instance.transform.position = new Vector3(12, 0.9f, 0);
+        Host.Press(Key.D);
+        Tap(Key.Space);
+        Host.Run(0.25f);
+        Tap(Key.J);
+        Host.Release(Key.D);
+        Host.RunUntil(() => Swing.Instance.isSwinging, 0.3f);
+    }
+
+    static GrapplePoint AddGrapplePoint(string name, float x, float y)
+    {
+        GameObject go = Obj(name, x, y);
+        Box(go, 1, 1, true);
+        return Scenes.Add<GrapplePoint>(go, ("radius", 3f), ("minDistance", 1f), ("latchParticles", Named("LatchParticles")));
+    }
+
+    [Fact]
+    public void Job09_RunJumpCrouchLand()
+    {
+        Load("Level1", 1f);
+        Animator anim = PlayerArt.Instance.GetAnimator();
+        Hold(Key.D, 0.5f);
+        Assert.Equal(6f, Body.velocity.x, 3);
+        Assert.InRange(Player.Instance.transform.position.x, 2.8f, 3.2f);
+        Assert.Equal(1, anim.GetInteger("Movement"));
+        Tap(Key.Space);
+        Assert.True(Body.velocity.y > 5 && anim.GetBool("Jump") && !anim.GetBool("Grounded") && Named("Sound_JumpSound") != null);
+        Assert.True(Host.RunUntil(() => anim.GetBool("Grounded"), 1.5f));
+        Assert.True(anim.GetBool("Land") && Named("Sound_PlayerLand") != null);
+        Assert.Equal(0.9f, Player.Instance.transform.position.y, 1);
+        Host.Press(Key.S);
+        Host.Step();
+        BoxCollider2D box = Player.Instance.GetComponent<BoxCollider2D>();
+        Assert.True(box.size == new Vector2(0.8f, 1f) && box.offset == new Vector2(0, -0.4f) && anim.GetBool("Crouch"));
+        Host.Release(Key.S);
+        Host.Step();
+        Assert.True(box.size == new Vector2(0.8f, 1.8f) && box.offset == Vector2.zero);
+        // Falling from high up: the game's own gravity stops at the terminal velocity.
+        Player.Instance.transform.position = new Vector3(0, 40, 0);
+        Host.Run(1.5f);
+        Assert.Equal(-20f, Body.velocity.y, 3);
+        Assert.True(anim.GetFloat("Fall") < 0);
+        Host.Call(PlayerArt.Instance, "PlayFootstepSound");
+        Assert.Contains(new[] { 1, 2, 3, 4 }, n => Named("Sound_Footstep" + n) != null);
+        Assert.Empty(Host.errors);
+    }
+
+    // A breakable block, a lever moving a switching grapple, hint particles and a Shift point; the first three in reach of the whip.
+    static void BuildWhipTargets()
+    {
+        Host.Build(() =>
+        {
+            GameObject prefab = Host.MakePrefab(Obj("BreakParticles", 0, 0));
+            GameObject block = Obj("Block", 1.2f, 1.4f);
+            Box(block, 0.4f, 0.4f);
+            block.AddComponent<SpriteRenderer>();
+            Scenes.Add<Breakable>(block, ("particlesPrefab", prefab));
+            GameObject point = Obj("SwitchPoint", 10, 6), path = Obj("Path", 11, 6);
+            path.AddComponent<SpriteRenderer>();
+            SwitchingGrapple switching = Scenes.Add<SwitchingGrapple>(Obj("SwitchingGrapple", 10, 6), ("grapplePoint", point.transform),
+                ("point1", Obj("P1", 10, 6).transform), ("point2", Obj("P2", 12, 6).transform), ("path", path.GetComponent<SpriteRenderer>()), ("speed", 10f));
+            GameObject lever = Obj("Lever", 2, 1.4f);
+            Box(lever, 0.4f, 0.4f, true);
+            Switch sw = Scenes.Add<Switch>(lever, ("leverHandle", Obj("Handle", 0, 0, lever.transform).transform), ("rotationalSpeed", 360f),
+                ("particlesPrefab", prefab), ("shakeDuration", 0.3f), ("angleRange", 10f));
+            Host.Get<UnityEvent>(sw, "onHit").AddListener(switching.StartMove);
+            GameObject hint = Obj("Hint", 2.6f, 1.4f);
+            Box(hint, 0.4f, 0.4f, true);
+            Scenes.Add<HintParticles>(hint, ("particles", Obj("HintSystem", 0, 0, hint.transform).AddComponent<ParticleSystem>()));
+            GameObject shifted = Obj("ShiftPoint", 20, 8);
+            Obj("Image", 0, 0, shifted.transform);
+            Scenes.Add<Shift>(Obj("Shift", 21, 8), ("grapplePoint", shifted.transform), ("startingPoint", Obj("S1", 20, 8).transform),
+                ("endingPoint", Obj("S2", 22, 8).transform), ("delayTime", 0.2f), ("acceleration", 40f), ("maxSpeed", 20f), ("returnSpeed", 10f),
+                ("shakeDuration", 0.1f), ("maxShakeRadius", 0.1f));
+        });
+    }
+
+    [Fact]
+    public void Job10_WhipAndWhatItHits()
+    {
+        Load("Level1", 1f);
+        BuildWhipTargets();
+        Tap(Key.J);
+        Assert.True(Whip.Instance.IsWhipOut() && PlayerArt.Instance.GetAnimator().GetBool("Whipping"));
+        Assert.True(PlayerArt.Instance.GetWhipAnimator().GetCurrentAnimatorStateInfo(0).IsName("Whip"));
+        Host.Run(0.2f);
+        Assert.True(Named("ShiftPoint").transform.position.x > 21);
+        Assert.True(Named("BreakParticles(Clone)") != null && Named("Sound_BlockBreak") != null && Named("Sound_LeverFlick") != null);
+        Host.Run(0.3f);
+        Assert.False(Whip.Instance.IsWhipOut() || PlayerArt.Instance.GetAnimator().GetBool("Whipping"));
+        GameObject block = Named("Block");
+        Assert.False(block.GetComponent<BoxCollider2D>().enabled || block.GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal(-45f, Mathf.DeltaAngle(0, Named("Handle").transform.localEulerAngles.z), 1);
+        Assert.Equal(new Vector3(12, 6, 0), Named("SwitchPoint").transform.position);
+        Assert.False(Named("HintSystem").GetComponent<ParticleSystem>().isPlaying);
+        // The player walks into the lever: it jams and does not flip.
+        Hold(Key.D, 0.4f);
+        Host.Step();
+        Assert.NotNull(Named("Sound_LeverJammed"));
+        Assert.Equal(new Vector3(12, 6, 0), Named("SwitchPoint").transform.position);
+        // The shifted point is back; a respawn restores the block, the lever and the switching grapple.
+        Assert.Equal(new Vector3(20, 8, 0), Named("ShiftPoint").transform.position);
+        Host.Call(PlayerDeath.Instance, "PlayerRespawn");
+        Host.Run(0.5f);
+        Assert.True(block.GetComponent<BoxCollider2D>().enabled && block.GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal(new Vector3(10, 6, 0), Named("SwitchPoint").transform.position);
+        Assert.Equal(0f, Mathf.DeltaAngle(0, Named("Handle").transform.localEulerAngles.z), 1);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Job11_LatchSwingLetGo()
+    {
+        Load("Level1", 1f);
+        var events = new List<(bool, GrapplePoint, GrapplePoint)>();
+        Swing.Latched record = (latched, current, last) => events.Add((latched, current, last));
+        Swing.OnLatched += record;
+        GrapplePoint point = Named("GrapplePoint").GetComponent<GrapplePoint>();
+        Latch();
+        Assert.Equal((true, point, point), Assert.Single(events));
+        Assert.True(Named("LatchParticles(Clone)") != null && !Whip.Instance.IsWhipOut() && Swing.Instance.GetCurrentGrapplePoint() == point);
+        Host.Step(2);
+        Assert.True(Named("Rope").GetComponent<LineRenderer>().enabled && Named("Chain").GetComponent<SpriteRenderer>().size.x > 1);
+        // Pumping: holding a direction pushes the swing until the hold time runs out.
+        Host.Press(Key.D);
+        Host.Run(0.2f);
+        Assert.True(PlayerArt.Instance.GetAnimator().GetInteger("SwingDirection") == 1 && !Swing.Instance.exceededHoldTimeR);
+        float top = 0;
+        Host.RunUntil(() => (top = Mathf.Max(top, Mathf.Abs(Gravitational()))) < 0, 0.4f);
+        Assert.Equal(250f, top);
+        Assert.True(Swing.Instance.exceededHoldTimeR && PlayerArt.Instance.GetAnimator().GetInteger("SwingDirection") == 0);
+        Host.Release(Key.D);
+        // W pulls in down to the point's minimum distance, S lets out up to its radius.
+        Hold(Key.W, 1.6f);
+        Assert.Equal(point.GetMinDistance(), Vector2.Distance(Player.Instance.transform.position, point.transform.position), 3);
+        Hold(Key.S, 2.2f);
+        Assert.Equal(point.GetRadius(), Vector2.Distance(Player.Instance.transform.position, point.transform.position), 3);
+        // Letting go launches the player with the swing's tangential speed.
+        float speed = Mathf.Abs(Gravitational()) * Mathf.Deg2Rad * Distance();
+        Host.Press(Key.Space);
+        Host.Step();
+        Host.Release(Key.Space);
+        Assert.Equal((false, (GrapplePoint)null, point), events[1]);
+        Assert.Equal(speed, Body.velocity.magnitude, 2);
+        Assert.True(Swing.Instance.CurrentlyLaunching() && !Swing.Instance.isSwinging);
+        // Air influence: holding a direction bends the launch.
+        float vx = Body.velocity.x;
+        Hold(Key.A, 0.2f);
+        Assert.True(Body.velocity.x < vx - 3);
+        Assert.False(Named("Rope").GetComponent<LineRenderer>().enabled || Named("Chain").GetComponent<SpriteRenderer>().size != Vector2.zero);
+        Assert.True(Host.RunUntil(() => !Swing.Instance.CurrentlyLaunching(), 3f));
+        Assert.True(Player.Instance.Grounded());
+        Swing.OnLatched -= record;
+        Assert.Empty(Host.errors);
+    }
+
+    // A ramp-up and a pulley on the level's grapple point, a moving grapple point and a MovePoint off to the side.
+    static void BuildMechanisms()
+    {
+        GameObject point = Named("GrapplePoint");
+        Host.Build(() =>
+        {
+            Obj("Image", 0, 0, point.transform).AddComponent<SpriteRenderer>();
+            Scenes.Add<RampUp>(Obj("RampUp", 17, 6), ("grapplePoint", point.transform), ("startingPoint", Obj("R1", 16, 4.3f).transform),
+                ("endingPoint", Obj("R2", 18.5f, 4.3f).transform), ("startUpDelay", 0.3f), ("returnDelay", 0.3f), ("acceleration", 20f),
+                ("maxSpeed", 10f), ("swingAcceleration", 100f), ("swingVelocityFactor", 350f), ("subtleSwingVelocityFactor", 50f),
+                ("returnSpeed", 5f), ("shakeDuration", 0.1f), ("maxShakeRadius", 0.1f));
+            GameObject barrier = Obj("Barrier", 30, 12);
+            Obj("BottomBlock", 0, 0, barrier.transform);
+            barrier.AddComponent<LineRenderer>();
+            Scenes.Add<Pulley>(barrier, ("grapplePoint", point.GetComponent<GrapplePoint>()), ("barrierOffset", new Vector2(0, 2)),
+                ("moveSpeed", 10f), ("returnSpeed", 10f), ("ropePoints", new Vector3[2]));
+            Scenes.Add<MovingGrapplePoint>(Obj("MovingGrapple", 40, 6), ("grapplePoint", Obj("MovingPoint", 40, 6).transform),
+                ("point1", Obj("M1", 40, 6).transform), ("point2", Obj("M2", 44, 6).transform), ("TimeToReachOtherPoint", 0.5f));
+            Scenes.Add<MovePoint>(Obj("Mover", 40, 8), ("pos1", new Vector3(40, 8, 0)), ("pos2", new Vector3(44, 8, 0)), ("TimeToReachOtherPoint", 0.5f));
+        });
+    }
+
+    [Fact]
+    public void Job12_GrappleMechanisms()
+    {
+        Load("Level1", 1f);
+        BuildMechanisms();
+        Transform point = Named("GrapplePoint").transform, barrier = Named("Barrier").transform;
+        Host.Run(0.5f);
+        Assert.True(Vector2.Distance(Named("MovingPoint").transform.position, new Vector2(44, 6)) < 0.05f);
+        Assert.True(Vector2.Distance(Named("Mover").transform.position, new Vector2(44, 8)) < 0.05f);
+        Host.Run(0.5f);
+        Assert.True(Vector2.Distance(Named("MovingPoint").transform.position, new Vector2(40, 6)) < 0.05f);
+        Assert.True(Vector2.Distance(Named("Mover").transform.position, new Vector2(40, 8)) < 0.05f);
+        Latch();
+        Host.Run(0.25f);
+        Assert.Equal(new Vector3(30, 14, 0), barrier.position);
+        Assert.True(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
+        // The ramp pushes its point to the end and boosts the swing past its usual cap, then brings it back.
+        Assert.True(Host.RunUntil(() => Mathf.Abs(Gravitational()) > 250, 2f));
+        Assert.Equal(18.5f, point.position.x, 3);
+        Assert.True(Host.RunUntil(() => point.position.x == 16, 2f));
+        Assert.False(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
+        Assert.True(Swing.Instance.isSwinging);
+        Tap(Key.Space);
+        Host.Run(0.3f);
+        Assert.Equal(new Vector3(30, 12, 0), barrier.position);
+        Assert.Empty(Host.errors);
+    }
+
+    // A moving platform carrying the player, two sets of popping tiles and a bobbing object.
+    static void BuildPlatforms()
+    {
+        Host.Build(() =>
+        {
+            GameObject moving = Obj("MovingPlatform", 40, 1);
+            moving.AddComponent<Animator>();
+            GameObject platform = Obj("Platform", 0, 0, moving.transform);
+            Box(platform, 3, 0.5f, false, 6);
+            platform.AddComponent<MakeChildOnCollision>();
+            Scenes.Add<MovingPlatform>(moving, ("platform", platform.transform), ("point1", Obj("MP1", 40, 1).transform),
+                ("point2", Obj("MP2", 44, 1).transform), ("TimeToReachOtherPoint", 1f), ("delayAtDestination", 0.5f));
+            Transform[] tiles = new Transform[2];
+            for (int i = 0; i < 2; i++)
+            {
+                tiles[i] = Obj("Tile" + (i + 1), 46 + i, 5).transform;
+                tiles[i].gameObject.AddComponent<Animator>();
+                Box(tiles[i].gameObject, 1, 1);
+                tiles[i].gameObject.AddComponent<TilePop>();
+            }
+            Scenes.Add<TilePopManager>(Obj("TilePops", 46, 5), ("tileSet1", new[] { tiles[0] }), ("tileSet2", new[] { tiles[1] }), ("duration", 0.5f));
+            Scenes.Add<Bob>(Obj("Bobber", 46, 8), ("verticalOffset", 0.5f), ("TimeToReachOtherPoint", 0.5f));
+        });
+    }
+
+    static bool Playing(string tile, string state)
+    {
+        return Named(tile).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
+    }
+
+    [Fact]
+    public void Job13_Platforms()
+    {
+        Load("Level1", 1f);
+        Player.Instance.transform.position = new Vector3(40, 2.3f, 0);
+        BuildPlatforms();
+        Host.Step();
+        Assert.True(Playing("Tile1", "TileOut1") && Playing("Tile2", "TileIn1"));
+        Host.Run(0.5f);
+        Assert.True(Playing("Tile1", "TileIn1") && Playing("Tile2", "TileOut1"));
+        Assert.Equal(8.5f, Named("Bobber").transform.position.y, 1);
+        Transform platform = Named("Platform").transform;
+        Assert.Equal(platform, Player.Instance.transform.parent);
+        float offset = Player.Instance.transform.position.x - platform.position.x;
+        Host.Run(0.5f);
+        Assert.Equal(7.5f, Named("Bobber").transform.position.y, 1);
+        Assert.Equal(44f, platform.position.x, 2);
+        Assert.Equal(44f + offset, Player.Instance.transform.position.x, 2);
+        Host.Run(0.3f);
+        Assert.Equal(44f, platform.position.x, 2);
+        TilePop tile = Named("Tile1").GetComponent<TilePop>();
+        Host.Call(tile, "ToggleCollider", 0);
+        Assert.Equal(Vector2.zero, tile.GetComponent<BoxCollider2D>().size);
+        Host.Call(tile, "ToggleCollider", 1);
+        Assert.Equal(Vector2.one, tile.GetComponent<BoxCollider2D>().size);
+        // The level's one-way platform holds the player from above; Crouch+Jump drops through it.
+        Player.Instance.transform.position = new Vector3(6, 4, 0);
+        Host.Run(1f);
+        Assert.Equal(2.9f, Player.Instance.transform.position.y, 1);
+        Assert.Equal(Named("OneWay").GetComponent<OneWayPlatform>(), OneWayHolder.Instance.playerOnOneWay);
+        Host.Press(Key.S);
+        Host.Run(0.1f);
+        Tap(Key.Space);
+        Host.Release(Key.S);
+        Host.Run(0.6f);
+        Assert.Equal(0.9f, Player.Instance.transform.position.y, 1);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Rules_WhipNotOutWhileOutHitOrSwinging_StopsPlayerOnGround()
+    {
+        Load("Level1", 1f);
+        int whips = 0;
+        Whip.Whipped count = () => whips++;
+        Whip.OnWhipped += count;
+        // Running, the whip comes out once (a second J while it is out does nothing) and stops the player on the ground.
+        Host.Press(Key.D);
+        Host.Run(0.2f);
+        Tap(Key.J);
+        float x = Player.Instance.transform.position.x;
+        Tap(Key.J);
+        Host.Run(0.1f);
+        Assert.True(Whip.Instance.IsWhipOut() && whips == 1);
+        Assert.Equal(Vector2.zero, Body.velocity);
+        Assert.Equal(x, Player.Instance.transform.position.x);
+        Host.Release(Key.D);
+        Host.Run(0.3f);
+        // Not while hit, nor while swinging.
+        Player.Instance.playerIsHit = true;
+        Tap(Key.J);
+        Assert.False(Whip.Instance.IsWhipOut());
+        Player.Instance.playerIsHit = false;
+        Latch();
+        Tap(Key.J);
+        Assert.True(Swing.Instance.isSwinging && !Whip.Instance.IsWhipOut() && whips == 2);
+        Whip.OnWhipped -= count;
+    }
+
+    [Fact]
+    public void Rules_PreventThroughWall()
+    {
+        Load("Level1", 1f);
+        // A wall between the player and a grapple point, both in the whip's reach.
+        Host.Build(() =>
+        {
+            Box(Obj("Pillar", 1, 1.5f), 0.2f, 3, false, 6);
+            AddGrapplePoint("Behind", 2.5f, 1.6f);
+        });
+        Tap(Key.J);
+        Host.Run(0.1f);
+        Assert.True(Whip.Instance.hitPosition.Item1);
+        Assert.False(Swing.Instance.isSwinging);
+        Host.Run(0.4f);
+        // Without preventThroughWall the same whip latches through the wall.
+        Whip.Instance.preventThroughWall = false;
+        Tap(Key.J);
+        Host.Run(0.1f);
+        Assert.Equal(Named("Behind").GetComponent<GrapplePoint>(), Swing.Instance.GetCurrentGrapplePoint());
+    }
+
+    [Fact]
+    public void Rules_JumpOnlyGroundedWithNothingAbove()
+    {
+        Load("Level1", 1f);
+        // A ceiling just above the player's head.
+        Host.Build(() => Box(Obj("Ceiling", 0, 2.1f), 2, 0.4f, false, 6));
+        Tap(Key.Space);
+        Host.Run(0.2f);
+        Assert.Equal(0.9f, Player.Instance.transform.position.y, 2);
+        Assert.Null(Named("Sound_JumpSound"));
+        Named("Ceiling").GetComponent<BoxCollider2D>().enabled = false;
+        Tap(Key.Space);
+        Host.Run(0.2f);
+        // No second jump in the air.
+        float vy = Body.velocity.y;
+        Tap(Key.Space);
+        Assert.True(vy > 0 && Body.velocity.y < vy);
+    }
+
+    [Fact]
+    public void Rules_HitLetsGoOfSwing()
+    {
+        Load("Level1", 1f);
+        var events = new List<(bool, GrapplePoint, GrapplePoint)>();
+        Swing.Latched record = (latched, current, last) => events.Add((latched, current, last));
+        Swing.OnLatched += record;
+        Latch();
+        Host.Step(5);
+        // Hit as PlayerDeath marks the player on a spike: let go, no launch, swing and pull input off.
+        Player.Instance.playerIsHit = true;
+        Host.Step();
+        Swing.OnLatched -= record;
+        Assert.False(Swing.Instance.isSwinging || Swing.Instance.CurrentlyLaunching());
+        Assert.Equal((false, (GrapplePoint)null, Named("GrapplePoint").GetComponent<GrapplePoint>()), events[1]);
+        Assert.False(Player.Instance.pc.Main.Swing.enabled || Player.Instance.pc.Main.Pull.enabled);
+    }
+}
