@@ -1,0 +1,472 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs 14-22 on Level1: gems, death and checkpoints, camera, timer, goal, pause, tutorial prompts, input devices, cheats.
+public class LevelTests : GameTest
+{
+    static Transform Body => Named("Player").transform;
+    static Transform Cam => Camera.main.transform;
+    static float FadeAlpha => Named("Fade").GetComponent<Image>().color.a;
+    static AudioSource Music => Host.Get<AudioSource>(AudioManager.Instance, "musicSource");
+    static string Selected => Find<EventSystem>().currentSelectedGameObject.name;
+
+    static float Mixer(string name)
+    {
+        AudioManager.Instance.mixer.GetFloat(name, out float value);
+        return value;
+    }
+
+    // Clicks a button by name, or one of a confirmation panel's (Panel/Buttons/<button>).
+    static void Click(string name, string button = null)
+    {
+        Transform t = Named(name).transform;
+        if (button != null) t = t.Find("Panel").Find("Buttons").Find(button);
+        t.GetComponent<Button>().onClick.Invoke();
+    }
+
+    // A prompt over the player: two keyboard and two controller frames on its icon.
+    static TutorialPrompt Prompt()
+    {
+        GameObject go = new GameObject("Prompt");
+        SpriteRenderer icon = Scenes.Obj("Icon", Vector2.zero, go.transform).AddComponent<SpriteRenderer>();
+        return Scenes.Add<TutorialPrompt>(go, ("icon", icon), ("fadeDuration", 0.2f), ("flickerDuration", 0.5f), ("verticalOffset", 0.5f),
+            ("keyboardImages", new[] { Scenes.Blank("K0"), Scenes.Blank("K1") }), ("controllerImages", new[] { Scenes.Blank("C0"), Scenes.Blank("C1") }),
+            ("target", Body), ("targetOffset", new Vector2(0, 2)));
+    }
+
+    // A tutorial trigger area (10 x 10, around the player's start unless placed elsewhere) with a 0.5 s wait.
+    static T Trigger<T>(TutorialPrompt prompt, Vector2 at = default) where T : MonoBehaviour
+    {
+        GameObject go = Scenes.Obj(typeof(T).Name, at);
+        Scenes.Add<BoxCollider2D>(go, ("size", new Vector2(10, 10)), ("isTrigger", true));
+        T trigger = Scenes.Add<T>(go, ("waitTime", 0.5f));
+        Host.Set(trigger, typeof(T) == typeof(TriggerTutorialDrop) || typeof(T) == typeof(TriggerTutorialLatch) ? "prompt0" : "prompt", prompt);
+        return trigger;
+    }
+
+    static bool Shown(params TutorialPrompt[] prompts) { return System.Array.TrueForAll(prompts, p => Host.Get<SpriteRenderer>(p, "icon").color == Color.white); }
+    static bool Hidden(params TutorialPrompt[] prompts) { return System.Array.TrueForAll(prompts, p => Host.Get<SpriteRenderer>(p, "icon").color == Color.clear); }
+
+    [Fact]
+    public void Job14_GemFollowsAndIsCollectedOnSafeGround()
+    {
+        Load("Level1", 1f);
+        GameObject gem = Named("Gem");
+        Assert.Equal(1, StoredValues.levelGems);
+        Body.position = new Vector3(19, 0.9f, 0);
+        Host.Press(Key.D);
+        Tap(Key.Space);
+        Host.Run(1f);   // onto the Ledge and through the gem
+        Host.Release(Key.D);
+        Host.Run(1f);
+        Assert.False(gem.GetComponent<Collider2D>().enabled);
+        Assert.InRange(Vector2.Distance(gem.transform.position, Body.position), 0.5f, 1.5f);   // it follows
+        Assert.Equal(0, StoredValues.gems);   // the Ledge is not SafeGround
+        Hold(Key.D, 0.5f);   // off the Ledge onto the ground
+        Host.Run(1.5f);
+        Assert.True(gem == null);
+        Assert.Equal((1, 1, "x1"), (StoredValues.gems, GemCounter.Instance.gemCount, Named("GemText").GetComponent<TextMeshProUGUI>().text));
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Job15_DeathRespawnsAtTheLitCheckpoint()
+    {
+        Load("Level1", 1f);
+        Checkpoint checkpoint = Find<Checkpoint>();
+        checkpoint.pointLeft = true;
+        Body.position = new Vector3(28, 0.9f, 0);
+        Host.Press(Key.D);
+        Assert.True(Host.RunUntil(() => StoredValues.deaths == 1, 2f));   // through the checkpoint into the spike
+        Host.Release(Key.D);
+        Vector3 hit = Body.position;
+        Host.Step();
+        Assert.True(checkpoint.GetComponent<Animator>().GetBool("ToggleLight"));
+        Assert.NotEqual(hit.y, Cam.position.y);   // the camera shakes about the player
+        Assert.InRange(Cam.position.y, hit.y - 0.2f, hit.y + 0.2f);
+        Host.Run(0.6f);   // knocked up and back, spinning, fading out
+        Assert.True(Body.position.y > hit.y + 0.5f && Body.position.x < hit.x && Body.eulerAngles.z != 0 && FadeAlpha > 0.3f);
+        CameraBounds.Instance.currCamZone = null;
+        Assert.True(Host.RunUntil(() => Body.position == checkpoint.transform.position, 1f));
+        Assert.Same(checkpoint.checkpointCamZone, CameraBounds.Instance.currCamZone);
+        Assert.True(PlayerArt.Instance.spr.flipX);   // facing the checkpoint's way
+        Host.Run(1f);
+        Assert.True(FadeAlpha == 0 && Body.eulerAngles.z == 0 && Player.Instance.pc.Main.enabled);
+        Assert.Equal(1, StoredValues.deaths);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Job16_CameraLooksAheadAndStaysInItsZone()
+    {
+        Load("Level1", 1f);
+        Transform background = Named("Background").transform;
+        Host.Press(Key.D);
+        Host.Run(0.34f);
+        Tap(Key.Space);
+        Host.Run(0.9f);   // onto the one-way platform, still running
+        Assert.InRange(Cam.position.x - Body.position.x, 0.5f, 2f);
+        Assert.Equal(2.9f, Cam.position.y, 0.05f);   // up to the player, above the zone's bottom line
+        Assert.Equal(-0.01f * Cam.position.x, background.position.x, 0.005f);   // parallax factor 0.5 each fixed step
+        Host.Run(0.5f);   // off its end
+        Host.Release(Key.D);
+        Host.Run(1f);
+        Assert.Equal(Body.position.x, Cam.position.x, 0.05f);
+        Assert.Equal(2f, Cam.position.y, 0.001f);   // down to the bottom line, not the player
+        Hold(Key.A, 3f);   // to the wall
+        Assert.Equal(-1f, Cam.position.x);   // held at the left line
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Job16_OldCameraBehaviorFollowsPastItsThresholds()
+    {
+        Load("Level1", 1f);
+        Named("Main Camera").SetActive(false);
+        Host.Build(() =>
+        {
+            GameObject old = Scenes.Obj("OldCamera", Vector2.zero, null, "MainCamera");
+            old.transform.position = new Vector3(0, 2, -10);
+            old.AddComponent<Camera>();
+            Scenes.Add<CameraBehavior>(old, ("subject", Body), ("xUpperThreshold", 0.3f), ("xLowerThreshold", 0.3f),
+                ("yUpperThreshold", 0.2f), ("yLowerThreshold", 0.2f));
+        });
+        Hold(Key.D, 0.5f);   // 3 right: inside the thresholds (3.56 right of the centre)
+        Assert.Equal(new Vector3(0, 2, -10), Cam.position);
+        Hold(Key.D, 0.3f);
+        Assert.True(Cam.position.x > 0);
+        Host.Run(2f);
+        Assert.True(Vector2.Distance(Body.position, Cam.position) < 0.05f);   // settled on the player
+    }
+
+    [Fact]
+    public void Job17_TimerSlidesInAndCounts()
+    {
+        Load("Level1", 0.1f);
+        CompletionTimer timer = CompletionTimer.Instance;
+        TextMeshProUGUI text = Named("TimerText").GetComponent<TextMeshProUGUI>();
+        Assert.Equal(new Vector2(-200, -50), ((RectTransform)timer.transform).anchoredPosition);
+        Host.Run(3f);   // counting from 0.5 s
+        Assert.Equal(new Vector2(100, -50), ((RectTransform)timer.transform).anchoredPosition);
+        Assert.Equal(("0:02", 2), (text.text, StoredValues.timeSeconds));
+        Assert.False(timer.GetComponent<Animator>().GetBool("Stopwatch"));
+        Host.Set(timer, "secondsTimer", 59.9f);
+        Host.Run(0.2f);
+        Assert.Equal("1:00", text.text);
+        Assert.True(timer.GetComponent<Animator>().GetBool("Stopwatch"));   // a new minute tweens the stopwatch
+        Assert.NotEqual(1f, Named("Stopwatch").transform.localScale.x);
+        Host.Set(timer, "secondsTimer", 3599.9f);
+        Host.Run(1.2f);
+        Assert.Equal("1:00:01", text.text);
+        Assert.Equal((1, 0, 1), (StoredValues.timeHours, StoredValues.timeMinutes, StoredValues.timeSeconds));
+    }
+
+    [Fact]
+    public void Job18_GoalStopsTheLevelAndLoadsTheResult()
+    {
+        Load("Level1", 1f);
+        Body.position = new Vector3(47, 0.9f, 0);
+        Host.Press(Key.D);
+        Assert.True(Host.RunUntil(() => !CompletionTimer.Instance.enableTimer, 1f));
+        Host.Step();
+        float x = Body.position.x;
+        Host.Run(0.5f);
+        Assert.Equal(x, Body.position.x);   // D still held
+        Assert.False(Player.Instance.pc.Main.enabled || Player.Instance.pc.Pause.enabled);
+        Assert.True(Music.clip.name == "Win_Part1" && FadeAlpha > 0);
+        Host.Run(0.6f);
+        Assert.Equal("ResultScreen", SceneManager.GetActiveScene().name);
+        Host.Run(3f);
+        Assert.True(Music.clip.name == "Win_Part2" && Music.isPlaying && Music.loop);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Job19_PauseFreezesDucksAndResumes()
+    {
+        Load("Level1", 0.2f);
+        Tap(Key.Escape);   // before the enable delay
+        Assert.Equal(1f, Time.timeScale);
+        Host.Run(0.5f);
+        Assert.True(Music.isPlaying && Music.clip.name == "Level1");
+        float music = Mixer("Music");
+        Tap(Key.Escape);
+        Host.Run(0.5f);
+        Assert.True(Time.timeScale == 0 && Named("PausePanel").activeSelf);
+        Assert.Equal((music - 10, -60f), (Mixer("Music"), Mixer("SFX_Looping")));
+        Assert.Equal(new Vector2(100, -120), ((RectTransform)GemCounter.Instance.transform).anchoredPosition);
+        Tap(Key.Escape);
+        Assert.True(Time.timeScale == 1 && !Named("PausePanel").activeSelf);
+        Assert.Equal((music, Mixer("SFX")), (Mixer("Music"), Mixer("SFX_Looping")));
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Pause_MenuAndRestartAskToConfirm()
+    {
+        Load("Level1", 1f);
+        PauseMenu pause = Find<PauseMenu>();
+        Tap(Key.Escape);
+        Click("Menu");
+        Assert.True(Named("DestructiveActionMenu").activeSelf && Selected == "Button_No");
+        Click("DestructiveActionMenu", "Button_No");
+        Assert.False(Named("DestructiveActionMenu").activeSelf);
+        Assert.Equal("Menu", Selected);
+        Click("Restart");
+        Click("DestructiveActionReplay", "Button_Yes");
+        Host.Run(0.7f);
+        Assert.True(pause == null && Find<PauseMenu>() != null);   // Level1 loaded again
+        Assert.Equal(("Level1", 1f), (SceneManager.GetActiveScene().name, Time.timeScale));
+    }
+
+    [Fact]
+    public void Job20_TutorialPromptsShowAfterWaitAndHideOnceDone()
+    {
+        TriggerTutorialDrop dropTrigger = null;
+        TutorialPrompt move = null, jump = null, drop = null, whip = null;
+        Host.Build(() =>
+        {
+            // The drop trigger comes before the level, as the one-way platform does: its Update must see Crouch+Jump
+            // before Player's, which clears crouched on the jump's frame.
+            Object.DontDestroyOnLoad((dropTrigger = Trigger<TriggerTutorialDrop>(null)).gameObject);
+            SceneManager.LoadScene("Level1");
+            Host.Set(dropTrigger, "prompt0", drop = Prompt());
+            Host.Set(dropTrigger, "prompt1", Prompt());
+            Host.Set(Trigger<TriggerTutorialMove>(move = Prompt()), "playerMaxHoldTime", 0.5f);
+            Trigger<TriggerTutorialJump>(jump = Prompt());
+            Trigger<TriggerTutorialWhip>(whip = Prompt());
+        });
+        Host.Run(0.4f);
+        Assert.True(Hidden(move, jump, drop, whip));
+        Host.Run(0.4f);
+        Assert.True(Shown(move, jump, drop, whip));
+        Tap(Key.Space);
+        Host.Run(1f);
+        Assert.True(Hidden(jump) && Shown(move, drop, whip));
+        Assert.False(Named("TriggerTutorialJump").GetComponent<Collider2D>().enabled);   // spent
+        Host.Press(Key.S);
+        Host.Run(0.1f);
+        Tap(Key.Space);
+        Host.Release(Key.S);
+        Tap(Key.J);
+        Host.Run(0.5f);
+        Assert.True(Hidden(drop, whip) && Shown(move));
+        Hold(Key.D, 0.6f);   // past playerMaxHoldTime
+        Host.Run(0.3f);
+        Assert.True(Hidden(move));
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Job20_LatchAndSwingPrompts()
+    {
+        Load("Level1", 1f);
+        TutorialPrompt latch = null, swing = null;
+        Host.Build(() =>
+        {
+            GameObject go = Scenes.Obj("NearPoint", new Vector2(2.5f, 1.8f));   // within the whip's reach
+            Scenes.Add<BoxCollider2D>(go, ("size", Vector2.one), ("isTrigger", true));
+            GrapplePoint point = Scenes.Add<GrapplePoint>(go, ("radius", 3f), ("minDistance", 1f), ("latchParticles", Named("LatchParticles")));
+            TriggerTutorialLatch latchTrigger = Trigger<TriggerTutorialLatch>(latch = Prompt(), new Vector2(40, 0));
+            Host.Set(latchTrigger, "prompt1", Prompt());
+            Host.Set(latchTrigger, "grapplePoint", point);
+            Host.Set(Trigger<TriggerTutorialSwing>(swing = Prompt()), "grapplePoint", point);
+        });
+        Tap(Key.J);
+        Assert.True(Swing.Instance.isSwinging);
+        Host.Run(0.8f);
+        Assert.True(Shown(swing) && Hidden(latch));
+        Tap(Key.Space);   // let go before reaching the latch trigger
+        Host.Run(0.8f);
+        Assert.True(Hidden(swing) && Shown(latch));
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void TutorialPrompt_FollowsFlickersAndSwitchesArt()
+    {
+        Load("Level1", 1f);
+        TutorialPrompt prompt = null;
+        Host.Build(() => prompt = Prompt());
+        SpriteRenderer icon = Host.Get<SpriteRenderer>(prompt, "icon");
+        Hold(Key.D, 0.3f);
+        Assert.Equal((Vector2)Body.position + new Vector2(0, 2), (Vector2)prompt.transform.position);
+        Assert.Equal("K0", icon.sprite.name);
+        Host.Run(0.3f);
+        Assert.Equal("K1", icon.sprite.name);   // flickers every 0.5 s
+        Gamepad pad = InputSystem.AddDevice<Gamepad>();
+        Assert.Equal("C1", icon.sprite.name);
+        Tap(Key.A);
+        Assert.Equal("K1", icon.sprite.name);
+        Host.Press(pad.buttonSouth);
+        Host.Step();
+        Assert.Equal("C1", icon.sprite.name);
+        InputSystem.RemoveDevice(pad);
+        Assert.Equal("K1", icon.sprite.name);
+    }
+
+    [Fact]
+    public void Job21_InputDeviceSwitching()
+    {
+        Load("Level1", 1f);
+        PlayerControl pc = Player.Instance.pc;
+        Image slash = Named("CtlSlash").GetComponent<Image>();
+        Assert.Equal(("Keyboard", Color.clear), (pc.bindingMask.Value.groups, slash.color));
+        Gamepad pad = InputSystem.AddDevice<Gamepad>(), spare = InputSystem.AddDevice<Gamepad>();
+        Assert.Equal(("Controller", Color.white), (pc.bindingMask.Value.groups, slash.color));   // the controls pop up
+        Tap(Key.Space);
+        Host.Run(0.3f);
+        Assert.Equal(0.9f, Body.position.y, 0.01f);   // a key does nothing
+        Host.Run(0.9f);
+        Assert.InRange(slash.color.a, 0.1f, 0.9f);   // and fade
+        InputSystem.RemoveDevice(spare);
+        Assert.Equal("Keyboard", pc.bindingMask.Value.groups);
+        Host.Press(pad.buttonSouth);
+        Host.Run(0.3f);
+        Assert.Equal(0.9f, Body.position.y, 0.01f);   // a gamepad button does nothing
+    }
+
+    [Fact]
+    public void InputSwitcher_StartsOnAGamepadAndStaysHiddenWhilePaused()
+    {
+        Gamepad pad = InputSystem.AddDevice<Gamepad>();
+        Load("Level1", 1f);
+        Image slash = Named("CtlSlash").GetComponent<Image>();
+        Assert.Equal("Controller", Player.Instance.pc.bindingMask.Value.groups);
+        Assert.Equal(new Vector2(-60, 0), ((RectTransform)slash.transform).anchoredPosition);   // the slash over the keyboard art
+        Host.Press(pad.startButton);
+        Host.Step();
+        Assert.Equal(0f, Time.timeScale);
+        InputSystem.RemoveDevice(pad);
+        Assert.Equal("Keyboard", Player.Instance.pc.bindingMask.Value.groups);
+        Assert.Equal(Color.clear, slash.color);   // no pop-up while paused
+    }
+
+    [Fact]
+    public void Job22_CheatsJumpBetweenCheckpoints()
+    {
+        Load("Level1", 1f);
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);
+        Assert.Equal((new Vector3(30, 0.9f, 0), 30f), (Body.position, Cam.position.x));
+        Tap(Key.Equals);   // past the last checkpoint: the end
+        Assert.Equal((new Vector3(48, 0.9f, 0), new Vector3(48, 0.9f, -10)), (Body.position, Cam.position));
+        Body.position = new Vector3(45, 0.9f, 0);
+        Tap(Key.Equals);   // nothing further
+        Assert.Equal(45f, Body.position.x);
+        Tap(Key.Minus);
+        Assert.Equal(30f, Body.position.x);
+        Tap(Key.Minus);   // before the first: the start
+        Assert.Equal((new Vector3(0, 0.9f, 0), new Vector3(0, 0.9f, -10)), (Body.position, Cam.position));
+    }
+
+    [Fact]
+    public void CameraBounds_ClampAtTheZoneLines()
+    {
+        Load("Level1", 1f);
+        CameraBounds bounds = CameraBounds.Instance;
+        Cam.position = new Vector3(-3, 5, -10);
+        Assert.Equal((true, -1f), bounds.CheckXBounds());
+        Body.position = new Vector3(0.5f, 0.9f, 0);   // moving right past the left line lets go
+        Assert.Equal((false, 0f), bounds.CheckXBounds());
+        Assert.False(bounds.cameraFrozenX);
+        Cam.position = new Vector3(60, 5, -10);
+        Assert.Equal((true, 52f), bounds.CheckXBounds());
+        Cam.position = new Vector3(60, 12, -10);   // past the right line's end
+        Assert.Equal((false, 0f), bounds.CheckXBounds());
+        Cam.position = new Vector3(10, 1, -10);
+        Assert.Equal((true, 2f), bounds.CheckYBounds());
+        Body.position = new Vector3(10, 3, 0);   // the player above the bottom line
+        Assert.Equal((false, 0f), bounds.CheckYBounds());
+        Cam.position = new Vector3(10, 12, -10);
+        Assert.Equal((false, 0f), bounds.CheckYBounds());
+        Body.position = new Vector3(10, 11, 0);
+        Assert.Equal((true, 10f), bounds.CheckYBounds());
+        bounds.currCamZone = null;
+        Assert.Equal((false, 0f), bounds.CheckYBounds());
+    }
+
+    [Fact]
+    public void CameraBounds_MovesToTheNextZone()
+    {
+        CameraZone next = null;
+        Host.Build(() =>
+        {
+            SceneManager.LoadScene("Level1");   // with a second zone to the right: CameraBounds finds the zones as it starts
+            Named("CameraZone").GetComponent<CameraZone>().playerDetectRangeHalfExtents = new Vector2(15, 20);   // x 10..40
+            GameObject go = Scenes.Obj("CameraZone2", new Vector2(55, 5), null, null, 8);
+            Scenes.Add<BoxCollider2D>(go, ("size", Vector2.one), ("isTrigger", true));
+            next = Scenes.Add<CameraZone>(go, ("playerDetectRangeHalfExtents", new Vector2(15, 20)),
+                ("lineStarts", new List<Vector2> { new Vector2(50, 10), new Vector2(50, 2), new Vector2(50, 2), new Vector2(70, 2) }),
+                ("lineEnds", new List<Vector2> { new Vector2(70, 10), new Vector2(70, 2), new Vector2(50, 10), new Vector2(70, 10) }),
+                ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
+        });
+        Body.position = new Vector3(37, 0.9f, 0);
+        Host.Run(1f);
+        Assert.NotSame(next, CameraBounds.Instance.currCamZone);
+        Hold(Key.D, 0.6f);   // into the next zone: the camera glides to its nearest corner
+        Assert.Same(next, CameraBounds.Instance.currCamZone);
+        Assert.True(CameraBounds.Instance.switchingZones);
+        Host.Run(1.5f);
+        Assert.Equal((50f, 2f), (Cam.position.x, Cam.position.y));
+        Assert.False(CameraBounds.Instance.haltNormalBehavior);
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Checkpoint_OnlyTheLastTouchedIsCurrent()
+    {
+        Checkpoint second = null;
+        Host.Build(() =>
+        {
+            SceneManager.LoadScene("Level1");   // with a second checkpoint: all wake before any starts
+            GameObject go = Scenes.Obj("Checkpoint2", new Vector2(40, 0.9f));
+            Scenes.Add<BoxCollider2D>(go, ("size", new Vector2(1, 2)), ("isTrigger", true));
+            go.AddComponent<Animator>();
+            second = Scenes.Add<Checkpoint>(go, ("lanternParticlesBurst", Named("LanternParticlesBurst")), ("lanternParticles", Named("LanternParticles")));
+        });
+        Host.Run(0.5f);
+        Checkpoint first = Named("Checkpoint").GetComponent<Checkpoint>();
+        Assert.Null(Checkpoint.FindCurrentCheckpoint());
+        Body.position = new Vector3(40, 0.9f, 0);
+        Host.Run(0.1f);
+        Assert.Same(second, Checkpoint.FindCurrentCheckpoint());
+        Body.position = new Vector3(30, 0.9f, 0);
+        Host.Run(0.1f);
+        Assert.Same(first, Checkpoint.FindCurrentCheckpoint());
+        Assert.False(second.currentCheckpoint || second.GetComponent<Animator>().GetBool("ToggleLight"));
+        Assert.Equal(new Vector3(30, 1.4f, 0), Named("LanternParticles(Clone)").transform.position);   // one lantern, moved
+        Body.position = new Vector3(36, 0.9f, 0);   // onto the spike: back at the last lit, not the furthest
+        Host.Run(2f);
+        Assert.Equal(new Vector3(30, 0.9f, 0), Body.position);
+    }
+
+    [Fact]
+    public void Gem_ReturnsOnDeathUnlessCollected()
+    {
+        Load("Level1", 1f);
+        Transform gem = Named("Gem").transform;
+        Body.position = new Vector3(24.5f, 1.9f, 0);   // on the Ledge, at the gem
+        Host.Run(0.5f);
+        Body.position = new Vector3(36, 0.9f, 0);   // onto the spike, the gem following
+        Host.Run(2.5f);
+        Assert.Equal((1, 0), (StoredValues.deaths, StoredValues.gems));
+        Assert.True(gem.GetComponent<Collider2D>().enabled);
+        Assert.Equal(25f, gem.position.x, 0.01f);
+        Body.position = new Vector3(24.5f, 1.9f, 0);
+        Host.Run(0.5f);
+        Body.position = new Vector3(28, 0.9f, 0);   // onto SafeGround: collected
+        Host.Run(1f);
+        Body.position = new Vector3(36, 0.9f, 0);
+        Host.Run(2.5f);
+        Assert.Equal((2, 1), (StoredValues.deaths, StoredValues.gems));
+        Assert.Null(Named("Gem"));
+        Assert.Empty(Host.errors);
+    }
+}
