@@ -28,6 +28,16 @@ public abstract class GameTest
 
     protected static GameObject Named(string name) { return Host.Find(name); }
 
+    protected static string Scene() { return SceneManager.GetActiveScene().name; }
+
+    protected static AudioSource Music() { return Host.Get<AudioSource>(AudioManager.Instance, "musicSource"); }
+
+    protected static float Mixer(string name)
+    {
+        AudioManager.Instance.mixer.GetFloat(name, out float value);
+        return value;
+    }
+
     protected static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
     protected static void Tap(Key key)

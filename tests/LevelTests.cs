@@ -13,14 +13,7 @@ public class LevelTests : GameTest
     static Transform Body => Named("Player").transform;
     static Transform Cam => Camera.main.transform;
     static float FadeAlpha => Named("Fade").GetComponent<Image>().color.a;
-    static AudioSource Music => Host.Get<AudioSource>(AudioManager.Instance, "musicSource");
     static string Selected => Find<EventSystem>().currentSelectedGameObject.name;
-
-    static float Mixer(string name)
-    {
-        AudioManager.Instance.mixer.GetFloat(name, out float value);
-        return value;
-    }
 
     // Clicks a button by name, or one of a confirmation panel's (Panel/Buttons/<button>).
     static void Click(string name, string button = null)
@@ -179,11 +172,11 @@ public class LevelTests : GameTest
         Host.Run(0.5f);
         Assert.Equal(x, Body.position.x);   // D still held
         Assert.False(Player.Instance.pc.Main.enabled || Player.Instance.pc.Pause.enabled);
-        Assert.True(Music.clip.name == "Win_Part1" && FadeAlpha > 0);
+        Assert.True(Music().clip.name == "Win_Part1" && FadeAlpha > 0);
         Host.Run(0.6f);
         Assert.Equal("ResultScreen", SceneManager.GetActiveScene().name);
         Host.Run(3f);
-        Assert.True(Music.clip.name == "Win_Part2" && Music.isPlaying && Music.loop);
+        Assert.True(Music().clip.name == "Win_Part2" && Music().isPlaying && Music().loop);
         Assert.Empty(Host.errors);
     }
 
@@ -194,7 +187,7 @@ public class LevelTests : GameTest
         Tap(Key.Escape);   // before the enable delay
         Assert.Equal(1f, Time.timeScale);
         Host.Run(0.5f);
-        Assert.True(Music.isPlaying && Music.clip.name == "Level1");
+        Assert.True(Music().isPlaying && Music().clip.name == "Level1");
         float music = Mixer("Music");
         Tap(Key.Escape);
         Host.Run(0.5f);

@@ -28,16 +28,6 @@ public class MenuTests : GameTest
 
     static GameObject Selected() { return Find<EventSystem>().currentSelectedGameObject; }
 
-    static string Scene() { return SceneManager.GetActiveScene().name; }
-
-    static float Mixer(string name)
-    {
-        AudioManager.Instance.mixer.GetFloat(name, out float value);
-        return value;
-    }
-
-    static AudioSource Music() { return AudioManager.Instance.GetComponent<AudioSource>(); }
-
     static bool Playing(string clip)
     {
         return Object.FindObjectsOfType<AudioSource>().Any(s => s.clip != null && s.clip.name == clip && s.isPlaying);

@@ -13,13 +13,9 @@ using Object = UnityEngine.Object;
 // The screens after a level (result, cutscene, credits, totals), the audio manager and the fades.
 public class ScreenTests : GameTest
 {
-    static string Scene => SceneManager.GetActiveScene().name;
-
     static string Text(string name) { return Named(name).GetComponent<TextMeshProUGUI>().text; }
 
     static RectTransform Rect(string name) { return (RectTransform)Named(name).transform; }
-
-    static AudioSource Music() { return Host.Get<AudioSource>(AudioManager.Instance, "musicSource"); }
 
     static int Playing(string name) { return Object.FindObjectsOfType<AudioSource>().Count(s => s.gameObject.name == name); }
 
@@ -47,7 +43,7 @@ public class ScreenTests : GameTest
         Assert.Equal(("2:05", "1/3", "x4"), (Text("Time"), Text("Gems"), Text("Deaths")));
         Tap(Key.Enter);   // Continue is selected first
         Host.Run(0.7f);
-        Assert.Equal("MapScreen", Scene);
+        Assert.Equal("MapScreen", Scene());
         Assert.Equal((2, 5, 1, 3, 4), (Stats(1).minutes, Stats(1).seconds, Stats(1).gems, Stats(1).totalLevelGems, Stats(1).deaths));
         StoredValues.levelNumber = 0;
         StoredValues.LoadData();
@@ -66,7 +62,7 @@ public class ScreenTests : GameTest
         Tap(Key.RightArrow);
         Tap(Key.Enter);
         Host.Run(0.7f);
-        Assert.Equal("Cutscene", Scene);
+        Assert.Equal("Cutscene", Scene());
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Level3.json")));
         StoredValues.LoadData();
         Assert.Equal(StoredValues.GameBeatenValue, StoredValues.levelNumber);
@@ -82,13 +78,13 @@ public class ScreenTests : GameTest
         Assert.True(Named("Confirm_Menu").activeSelf);
         Tap(Key.LeftArrow); Tap(Key.Enter);   // Yes
         Host.Run(0.7f);
-        Assert.Equal(("MainMenu", 1, 3), (Scene, Stats(2).deaths, StoredValues.levelNumber));
+        Assert.Equal(("MainMenu", 1, 3), (Scene(), Stats(2).deaths, StoredValues.levelNumber));
         StoredValues.levelNumber = 2;
         Load("ResultScreen");
         Tap(Key.LeftArrow); Tap(Key.LeftArrow); Tap(Key.Enter);   // Replay asks
         Tap(Key.LeftArrow); Tap(Key.Enter);
         Host.Run(0.7f);
-        Assert.Equal("Level2", Scene);
+        Assert.Equal("Level2", Scene());
     }
 
     [Fact]
@@ -124,9 +120,9 @@ public class ScreenTests : GameTest
         Assert.Equal(0f, music.volume);
         Animator ajnin = Named("Ajnin").GetComponent<Animator>();
         Assert.True(ajnin.GetCurrentAnimatorStateInfo(0).IsName("Ajnin_Run") && ajnin.GetComponent<Rigidbody2D>().velocity.x == 2f);
-        Assert.True(Host.RunUntil(() => Named("Fade").GetComponent<Image>().color == Color.black, 3f) && Scene == "Cutscene");
+        Assert.True(Host.RunUntil(() => Named("Fade").GetComponent<Image>().color == Color.black, 3f) && Scene() == "Cutscene");
         Host.Run(0.2f);
-        Assert.Equal("Credits", Scene);
+        Assert.Equal("Credits", Scene());
     }
 
     [Fact]
@@ -147,7 +143,7 @@ public class ScreenTests : GameTest
         y = content.anchoredPosition.y;
         Hold(Key.UpArrow, 0.5f);
         Assert.InRange(content.anchoredPosition.y - y, 20f, 30f);
-        Assert.True(Host.RunUntil(() => Scene == "TotalsScreen", 6f));
+        Assert.True(Host.RunUntil(() => Scene() == "TotalsScreen", 6f));
         Assert.Empty(Host.errors);
     }
 
@@ -161,9 +157,9 @@ public class ScreenTests : GameTest
         Assert.Equal(Color.white, Named("Button_Skip").GetComponent<Image>().color);
         Tap(Key.Enter);
         Host.Run(0.5f);
-        Assert.Equal("Credits", Scene);
+        Assert.Equal("Credits", Scene());
         Host.Run(0.2f);
-        Assert.Equal("TotalsScreen", Scene);
+        Assert.Equal("TotalsScreen", Scene());
     }
 
     [Fact]
@@ -180,7 +176,7 @@ public class ScreenTests : GameTest
         Assert.True(button.color == Color.white && music.clip.name == "Title" && music.isPlaying);
         Tap(Key.Enter);
         Assert.True(AudioManager.Instance.wasInTotalsScreen);
-        Assert.True(Host.RunUntil(() => Scene == "MainMenu", 1f));
+        Assert.True(Host.RunUntil(() => Scene() == "MainMenu", 1f));
         Host.Step();
         Assert.False(AudioManager.Instance.wasInTotalsScreen);
         Assert.True(music.clip.name == "Title" && music.isPlaying && music.time > 2f);   // not restarted
@@ -197,8 +193,8 @@ public class ScreenTests : GameTest
         AudioSource chime = Named("Sound_GemCollected").GetComponent<AudioSource>();
         Assert.True(music.clip.name == "Win_Part1" && !music.loop && music.isPlaying && chime.isPlaying);
         Host.Run(0.55f);
-        Assert.True(chime == null && Scene == "Level1");   // the chime, played, is removed
-        Assert.True(Host.RunUntil(() => Scene == "ResultScreen", 1f));
+        Assert.True(chime == null && Scene() == "Level1");   // the chime, played, is removed
+        Assert.True(Host.RunUntil(() => Scene() == "ResultScreen", 1f));
         Host.Step();
         Assert.Same(manager, Object.FindObjectsOfType<AudioManager>().Single());   // the result screen's copy removed itself
         Host.Run(3f);
