@@ -390,4 +390,15 @@ public class PlayerTests : GameTest
         Assert.Equal((false, (GrapplePoint)null, Named("GrapplePoint").GetComponent<GrapplePoint>()), events[1]);
         Assert.False(Player.Instance.pc.Main.Swing.enabled || Player.Instance.pc.Main.Pull.enabled);
     }
+
+    [Fact]
+    public void Rules_SwingSettlesBelowThePoint()
+    {
+        Load("Level1", 1f);
+        Latch();
+        Vector3 point = Named("GrapplePoint").transform.position;
+        Host.Run(10f);
+        Vector3 offset = Player.Instance.transform.position - point;
+        Assert.True(Swing.Instance.isSwinging && Mathf.Abs(offset.x) < 0.1f && offset.y < -1f);
+    }
 }
