@@ -166,7 +166,7 @@ namespace UnityEngine
                     if (type == typeof(string)) f.SetValue(target, "");
                     else if (type.IsArray) f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
                     else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(type));
-                    else if (type.IsClass && !typeof(Object).IsAssignableFrom(type) && (type.IsSerializable || type.Assembly == typeof(Object).Assembly) && type.GetConstructor(Type.EmptyTypes) != null) f.SetValue(target, Activator.CreateInstance(type));
+                    else if (type.IsClass && !typeof(Object).IsAssignableFrom(type) && (type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly == typeof(Object).Assembly) && type.GetConstructor(Type.EmptyTypes) != null) f.SetValue(target, Activator.CreateInstance(type));
                 }
             }
         }
