@@ -13,13 +13,5 @@ namespace UnityEngine
         public static void Release(ButtonControl control) => control.Set(0);
         public static void Press(Key key) => Press(Keyboard.current[key]);
         public static void Release(Key key) => Release(Keyboard.current[key]);
-        public static void SetStick(Vector2Control stick, Vector2 value) => stick.value = value;
-
-        public static void ReleaseAll()
-        {
-            foreach (var c in Keyboard.current.controls) c.Release();
-            foreach (var d in UnityEngine.InputSystem.InputSystem.devices)
-                foreach (var c in d.controls) c.Release();
-        }
     }
 }

@@ -8,21 +8,16 @@ namespace UnityEngine.InputSystem
     public enum Key
     {
         None, Space, Enter, Escape,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        A, D, J, K, S, W,
         LeftArrow, RightArrow, UpArrow, DownArrow, LeftShift, RightShift, Equals, Minus,
     }
 
-    public enum InputDeviceChange { Added, Removed, Disconnected, Reconnected, Enabled, Disabled, UsageChanged, ConfigurationChanged }
+    public enum InputDeviceChange { Added, Removed }
 
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public class InputControl
     {
-        public string name { get; internal set; }
-        public InputDevice device { get; internal set; }
-        internal string localPath;
-        public string path => "/" + device.name + "/" + localPath;
-
         internal virtual void Tick() { }       // per-frame flags, at InputSystem.Update
         internal virtual void Release() { }    // value back to rest
         internal virtual void Clear() => Release();
@@ -30,15 +25,11 @@ namespace UnityEngine.InputSystem
 
     public class InputDevice
     {
-        public string name { get; protected set; }
         internal readonly List<InputControl> controls = new List<InputControl>();
         readonly Dictionary<string, InputControl> byPath = new Dictionary<string, InputControl>(StringComparer.OrdinalIgnoreCase);
 
         internal T Add<T>(string localPath, T control) where T : InputControl
         {
-            control.device = this;
-            control.localPath = localPath;
-            control.name = localPath.Substring(localPath.LastIndexOf('/') + 1);
             controls.Add(control);
             byPath[localPath] = control;
             if (control is Vector2Control v)
@@ -62,12 +53,11 @@ namespace UnityEngine.InputSystem
 
         public Keyboard()
         {
-            name = "Keyboard";
             foreach (Key k in Enum.GetValues<Key>())
             {
                 if (k == Key.None) continue;
                 string n = k.ToString();
-                keys[k] = Add(char.ToLowerInvariant(n[0]) + n.Substring(1), new KeyControl(k));
+                keys[k] = Add(char.ToLowerInvariant(n[0]) + n.Substring(1), new KeyControl());
             }
             anyKey = Add("anyKey", new AnyKeyControl(this)); // last: it looks at the keys ticked before it
         }
@@ -76,43 +66,10 @@ namespace UnityEngine.InputSystem
         internal IEnumerable<KeyControl> allKeys => keys.Values;
 
         public AnyKeyControl anyKey { get; }
-        public KeyControl spaceKey => this[Key.Space];
-        public KeyControl enterKey => this[Key.Enter];
-        public KeyControl escapeKey => this[Key.Escape];
-        public KeyControl leftArrowKey => this[Key.LeftArrow];
-        public KeyControl rightArrowKey => this[Key.RightArrow];
-        public KeyControl upArrowKey => this[Key.UpArrow];
-        public KeyControl downArrowKey => this[Key.DownArrow];
         public KeyControl leftShiftKey => this[Key.LeftShift];
         public KeyControl rightShiftKey => this[Key.RightShift];
         public KeyControl equalsKey => this[Key.Equals];
         public KeyControl minusKey => this[Key.Minus];
-        public KeyControl aKey => this[Key.A];
-        public KeyControl bKey => this[Key.B];
-        public KeyControl cKey => this[Key.C];
-        public KeyControl dKey => this[Key.D];
-        public KeyControl eKey => this[Key.E];
-        public KeyControl fKey => this[Key.F];
-        public KeyControl gKey => this[Key.G];
-        public KeyControl hKey => this[Key.H];
-        public KeyControl iKey => this[Key.I];
-        public KeyControl jKey => this[Key.J];
-        public KeyControl kKey => this[Key.K];
-        public KeyControl lKey => this[Key.L];
-        public KeyControl mKey => this[Key.M];
-        public KeyControl nKey => this[Key.N];
-        public KeyControl oKey => this[Key.O];
-        public KeyControl pKey => this[Key.P];
-        public KeyControl qKey => this[Key.Q];
-        public KeyControl rKey => this[Key.R];
-        public KeyControl sKey => this[Key.S];
-        public KeyControl tKey => this[Key.T];
-        public KeyControl uKey => this[Key.U];
-        public KeyControl vKey => this[Key.V];
-        public KeyControl wKey => this[Key.W];
-        public KeyControl xKey => this[Key.X];
-        public KeyControl yKey => this[Key.Y];
-        public KeyControl zKey => this[Key.Z];
     }
 
     public class Gamepad : InputDevice
@@ -124,7 +81,6 @@ namespace UnityEngine.InputSystem
         public ButtonControl buttonEast { get; }
         public ButtonControl buttonWest { get; }
         public ButtonControl startButton { get; }
-        public ButtonControl selectButton { get; }
         public ButtonControl leftShoulder { get; }
         public ButtonControl rightShoulder { get; }
         public ButtonControl leftTrigger { get; }
@@ -134,13 +90,11 @@ namespace UnityEngine.InputSystem
 
         public Gamepad()
         {
-            name = "Gamepad";
             buttonNorth = Add("buttonNorth", new ButtonControl());
             buttonSouth = Add("buttonSouth", new ButtonControl());
             buttonEast = Add("buttonEast", new ButtonControl());
             buttonWest = Add("buttonWest", new ButtonControl());
             startButton = Add("start", new ButtonControl());
-            selectButton = Add("select", new ButtonControl());
             leftShoulder = Add("leftShoulder", new ButtonControl());
             rightShoulder = Add("rightShoulder", new ButtonControl());
             leftTrigger = Add("leftTrigger", new ButtonControl());
@@ -252,7 +206,7 @@ namespace UnityEngine.InputSystem
 
         Vector2 vector;       // value as a Vector2 (a scalar is in x)
         float scalar;         // value as a float (a vector gives its magnitude)
-        bool pressed, pressedThisFrame, releasedThisFrame, performedThisFrame;
+        bool pressed, pressedThisFrame, performedThisFrame;
 
         internal InputAction(string name, InputActionType type)
         {
@@ -267,7 +221,7 @@ namespace UnityEngine.InputSystem
             InputSystem.enabledActions.Add(this);
             Evaluate(out vector, out scalar, out float magnitude);
             pressed = magnitude > 0.5f;
-            pressedThisFrame = releasedThisFrame = performedThisFrame = false;
+            pressedThisFrame = performedThisFrame = false;
         }
 
         public void Disable()
@@ -277,7 +231,7 @@ namespace UnityEngine.InputSystem
             InputSystem.enabledActions.Remove(this);
             vector = new Vector2(0, 0);
             scalar = 0;
-            pressed = pressedThisFrame = releasedThisFrame = performedThisFrame = false;
+            pressed = pressedThisFrame = performedThisFrame = false;
         }
 
         public TValue ReadValue<TValue>() where TValue : struct
@@ -289,7 +243,6 @@ namespace UnityEngine.InputSystem
 
         public bool IsPressed() => enabled && pressed;
         public bool WasPressedThisFrame() => enabled && pressedThisFrame;
-        public bool WasReleasedThisFrame() => enabled && releasedThisFrame;
         public bool WasPerformedThisFrame() => enabled && performedThisFrame;
 
         internal void Tick()
@@ -298,10 +251,8 @@ namespace UnityEngine.InputSystem
             bool nowPressed = magnitude > 0.5f;
             bool changed = v.x != vector.x || v.y != vector.y || s != scalar;
             pressedThisFrame = nowPressed && !pressed;
-            releasedThisFrame = !nowPressed && pressed;
             performedThisFrame = type == InputActionType.Button ? pressedThisFrame
-                : type == InputActionType.Value ? changed && magnitude != 0
-                : changed;
+                : changed && magnitude != 0;
             pressed = nowPressed;
             vector = v;
             scalar = s;
@@ -391,7 +342,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionAsset asset { get; internal set; }
         internal readonly List<InputAction> actionList = new List<InputAction>();
-        public IReadOnlyList<InputAction> actions => actionList;
         public bool enabled => actionList.Exists(a => a.enabled);
 
         internal InputActionMap(string name) { this.name = name; }
@@ -410,28 +360,13 @@ namespace UnityEngine.InputSystem
     public class InputActionAsset : ScriptableObject
     {
         internal readonly List<InputActionMap> maps = new List<InputActionMap>();
-        public IReadOnlyList<InputActionMap> actionMaps => maps;
         public InputBinding? bindingMask { get; set; }
-        public bool enabled => maps.Exists(m => m.enabled);
 
         public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
         {
             var map = maps.Find(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase));
             if (map == null && throwIfNotFound) throw new ArgumentException("No action map '" + nameOrId + "'");
             return map;
-        }
-
-        // "Map/Action", or an action name searched in every map.
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
-        {
-            InputAction action = null;
-            int slash = actionNameOrId.IndexOf('/');
-            if (slash >= 0)
-                action = FindActionMap(actionNameOrId.Substring(0, slash))?.FindAction(actionNameOrId.Substring(slash + 1));
-            else
-                foreach (var m in maps) { action = m.FindAction(actionNameOrId); if (action != null) break; }
-            if (action == null && throwIfNotFound) throw new ArgumentException("No action '" + actionNameOrId + "'");
-            return action;
         }
 
         public void Enable() { foreach (var m in maps) m.Enable(); }
@@ -545,10 +480,8 @@ namespace UnityEngine.InputSystem.Controls
         float raw;
         bool lastPressed;
 
-        public float value => ReadValue();
         public bool isPressed => ReadValue() >= 0.5f;
         public bool wasPressedThisFrame { get; internal set; }
-        public bool wasReleasedThisFrame { get; internal set; }
 
         internal ButtonControl() { }
 
@@ -559,7 +492,6 @@ namespace UnityEngine.InputSystem.Controls
         {
             bool now = isPressed;
             wasPressedThisFrame = now && !lastPressed;
-            wasReleasedThisFrame = !now && lastPressed;
             lastPressed = now;
         }
 
@@ -568,14 +500,13 @@ namespace UnityEngine.InputSystem.Controls
         internal override void Clear()
         {
             Release();
-            lastPressed = wasPressedThisFrame = wasReleasedThisFrame = false;
+            lastPressed = wasPressedThisFrame = false;
         }
     }
 
     public class KeyControl : ButtonControl
     {
-        public Key keyCode { get; }
-        internal KeyControl(Key key) { keyCode = key; }
+        internal KeyControl() { }
     }
 
     // Held while any key is held; pressed this frame when any key was.
@@ -618,7 +549,6 @@ namespace UnityEngine.InputSystem.Controls
         }
 
         public Vector2 ReadValue() => value;
-        internal override void Release() => value = new Vector2(0, 0);
     }
 
     public class StickControl : Vector2Control { internal StickControl() { } }

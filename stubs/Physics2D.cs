@@ -13,30 +13,9 @@ namespace UnityEngine
         FreezePositionX = 1,
         FreezePositionY = 2,
         FreezeRotation = 4,
-        FreezePosition = 3,
-        FreezeAll = 7,
     }
 
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-
-    /// <summary>An axis-aligned box: center and size.</summary>
-    public struct Bounds
-    {
-        public Vector3 center;
-        public Vector3 size;
-
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-    }
+    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1 }
 
     public class Collider2D : Behaviour
     {
@@ -46,17 +25,6 @@ namespace UnityEngine
 
         /// <summary>The Rigidbody2D on this object or the nearest parent.</summary>
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
-
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 min, max;
-                GetBox(out min, out max);
-                Vector2 c = (min + max) * 0.5f;
-                return new Bounds(new Vector3(c.x, c.y, transform.position.z), new Vector3(max.x - min.x, max.y - min.y, 0f));
-            }
-        }
 
         /// <summary>World-space axis-aligned box of this collider.</summary>
         internal virtual void GetBox(out Vector2 min, out Vector2 max)
@@ -98,21 +66,6 @@ namespace UnityEngine
 
         public float mass { get; set; } = 1f;
 
-        /// <summary>Kept for callers; there is no built-in gravity.</summary>
-        public float gravityScale { get; set; } = 1f;
-
-        public Vector2 position
-        {
-            get { return transform.position; }
-            set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        }
-
-        public float rotation
-        {
-            get { return transform.eulerAngles.z; }
-            set { transform.eulerAngles = new Vector3(0f, 0f, value); }
-        }
-
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
@@ -124,49 +77,23 @@ namespace UnityEngine
 
     public class Collision2D
     {
-        internal Collision2D(Collider2D collider, Collider2D otherCollider)
+        internal Collision2D(Collider2D collider)
         {
             this.collider = collider;
-            this.otherCollider = otherCollider;
-            rigidbody = collider.attachedRigidbody;
-            otherRigidbody = otherCollider.attachedRigidbody;
         }
 
         /// <summary>The collider of the other side.</summary>
         public Collider2D collider { get; private set; }
 
-        /// <summary>The collider receiving this message.</summary>
-        public Collider2D otherCollider { get; private set; }
-
-        public Rigidbody2D rigidbody { get; private set; }
-        public Rigidbody2D otherRigidbody { get; private set; }
-
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.gameObject.transform; } }
-
-        public Vector2 relativeVelocity
-        {
-            get
-            {
-                Vector2 a = rigidbody != null ? rigidbody.velocity : Vector2.zero;
-                Vector2 b = otherRigidbody != null ? otherRigidbody.velocity : Vector2.zero;
-                return a - b;
-            }
-        }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-        public float fraction { get; internal set; }
-
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics
@@ -197,7 +124,6 @@ namespace UnityEngine
         static readonly List<Pair> triggerPairs = new List<Pair>();
         static readonly List<Pair> collisionPairs = new List<Pair>();
 
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
 
         static bool InMask(Collider2D c, int layerMask) { return (layerMask & (1 << c.gameObject.layer)) != 0; }
@@ -230,12 +156,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = -1)
-        {
-            Collider2D[] all = OverlapBoxAll(point, size, angle, layerMask);
-            return all.Length > 0 ? all[0] : null;
-        }
-
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = -1)
         {
             RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
@@ -252,15 +172,13 @@ namespace UnityEngine
             {
                 if (!InMask(c, layerMask) || (c.isTrigger && !queriesHitTriggers)) continue;
                 c.GetBox(out Vector2 min, out Vector2 max);
-                if (RayBox(origin, d, min, max, out float t, out Vector2 normal) && t <= distance)
+                if (RayBox(origin, d, min, max, out float t) && t <= distance)
                 {
                     hits.Add(new RaycastHit2D
                     {
                         collider = c,
                         point = origin + d * t,
-                        normal = normal,
                         distance = t,
-                        fraction = float.IsInfinity(distance) || distance == 0f ? 0f : t / distance,
                     });
                 }
             }
@@ -269,14 +187,12 @@ namespace UnityEngine
         }
 
         /// <summary>Slab test: entry distance along a unit ray; an origin inside the box hits at 0.</summary>
-        static bool RayBox(Vector2 o, Vector2 d, Vector2 min, Vector2 max, out float t, out Vector2 normal)
+        static bool RayBox(Vector2 o, Vector2 d, Vector2 min, Vector2 max, out float t)
         {
             t = 0f;
-            normal = -d;
             if (o.x >= min.x && o.x <= max.x && o.y >= min.y && o.y <= max.y) return true;
 
             float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
-            Vector2 nearNormal = Vector2.zero;
             for (int axis = 0; axis < 2; axis++)
             {
                 float oa = axis == 0 ? o.x : o.y, da = axis == 0 ? d.x : d.y;
@@ -288,17 +204,11 @@ namespace UnityEngine
                 }
                 float t1 = (lo - oa) / da, t2 = (hi - oa) / da;
                 float enter = Math.Min(t1, t2), exit = Math.Max(t1, t2);
-                if (enter > tNear)
-                {
-                    tNear = enter;
-                    float sign = da > 0f ? -1f : 1f;
-                    nearNormal = axis == 0 ? new Vector2(sign, 0f) : new Vector2(0f, sign);
-                }
+                if (enter > tNear) tNear = enter;
                 if (exit < tFar) tFar = exit;
             }
             if (tNear > tFar || tFar < 0f || tNear < 0f) return false;
             t = tNear;
-            normal = nearNormal;
             return true;
         }
 
@@ -475,7 +385,7 @@ namespace UnityEngine
         static void SendTo(string method, Collider2D self, Collider2D other, bool collision)
         {
             if (self is null || self.gameObject is null || other is null || other.gameObject is null) return;
-            object arg = collision ? new Collision2D(other, self) : (object)other;
+            object arg = collision ? new Collision2D(other) : (object)other;
             GameObject own = self.gameObject;
             own.Send(method, arg);
             Rigidbody2D body = self.attachedRigidbody;

@@ -10,16 +10,12 @@ namespace UnityEngine
 {
     public class Sprite : Object
     {
-        public Sprite() { name = "Sprite"; }
         public Sprite(string name) { this.name = name; }
     }
 
     public class Material : Object
     {
         public Material(string name) { this.name = name; }
-        public Material(Material source) { name = source.name; color = source.color; }
-
-        public Color color { get; set; } = Color.white;
     }
 
     /// <summary>Drawing is not done; renderers keep the state scripts set.</summary>
@@ -27,10 +23,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class SpriteRenderer : Renderer
@@ -38,7 +30,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
     }
 
@@ -46,10 +37,6 @@ namespace UnityEngine
     {
         Vector3[] points = { Vector3.zero, Vector3.forward };
         int pointsOwner;
-
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public bool useWorldSpace { get; set; } = true;
 
         Vector3[] Points()
         {
@@ -80,49 +67,26 @@ namespace UnityEngine
             Vector3[] own = Points();
             Array.Copy(positions, own, Math.Min(positions.Length, own.Length));
         }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, points.Length);
-            Array.Copy(points, positions, n);
-            return n;
-        }
-
-        public void SetPosition(int index, Vector3 position)
-        {
-            if (index < 0 || index >= points.Length) throw new IndexOutOfRangeException("LineRenderer.SetPosition: index " + index + " out of 0.." + (points.Length - 1));
-            Points()[index] = position;
-        }
-
-        public Vector3 GetPosition(int index) { return points[index]; }
     }
 
     public class ParticleSystem : Component
     {
         // null: never played nor stopped, so it follows playOnAwake.
         bool? playing;
-        bool paused;
 
         public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get { return (playing ?? playOnAwake) && !paused; } }
-        public bool isPaused { get { return paused; } }
-        public bool isStopped { get { return !(playing ?? playOnAwake); } }
-        public bool isEmitting { get { return isPlaying; } }
+        public bool isPlaying { get { return playing ?? playOnAwake; } }
 
-        public void Play() { playing = true; paused = false; }
-        public void Stop() { playing = false; paused = false; }
-        public void Pause() { if (playing ?? playOnAwake) paused = true; }
-        public void Clear() { }
+        public void Play() { playing = true; }
+        public void Stop() { playing = false; }
     }
 
     public struct AnimatorStateInfo
     {
         readonly string state;
-        internal AnimatorStateInfo(string state, float speed) { this.state = state; this.speed = speed; }
+        internal AnimatorStateInfo(string state) { this.state = state; }
 
-        public float speed { get; }
         public bool IsName(string name) { return name != null && state != null && (state == name || state.EndsWith("." + name) || name.EndsWith("." + state)); }
-        public int shortNameHash { get { return Animator.StringToHash(state ?? ""); } }
     }
 
     /// <summary>Keeps parameters and the last state asked for; no animation is played.</summary>
@@ -159,24 +123,18 @@ namespace UnityEngine
 
         /// <summary>A trigger stays set (reads true with GetBool) until reset.</summary>
         public void SetTrigger(string name) { Parameters()[name] = true; }
-        public void ResetTrigger(string name) { Parameters()[name] = false; }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(state, speed); }
-
-        public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(state); }
     }
 
     /// <summary>An orthographic camera looking down -z from its transform's position.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float aspect { get; set; } = 16f / 9f;
-        public Color backgroundColor { get; set; } = Color.black;
 
         public static Camera main
         {
@@ -229,7 +187,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum CursorLockMode { None = 0, Locked = 1 }
 
     public static class Cursor
     {
@@ -242,8 +200,6 @@ namespace UnityEngine
         static string dataPath;
 
         internal static bool quitRequested;
-
-        public static bool isPlaying { get { return true; } }
 
         /// <summary>AJNIN_DATA_PATH if set, else a folder in the temp dir for this process; made on first use.</summary>
         public static string persistentDataPath
@@ -275,20 +231,9 @@ namespace UnityEngine
         static string Text(object message) { return message == null ? "Null" : message is Object o && !o ? "null" : message.ToString(); }
 
         public static void Log(object message) { Console.Error.WriteLine(Text(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + Text(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
     }
 
     /// <summary>Editor drawing: nothing is drawn.</summary>
@@ -297,7 +242,6 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     /// <summary>JSON of the serialized fields only: public fields and [SerializeField] private ones, no properties.</summary>
@@ -355,25 +299,6 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
             return JsonSerializer.Deserialize(json, type, plain);
-        }
-
-        /// <summary>Sets the fields named in the JSON on an existing object.</summary>
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            object fresh = JsonSerializer.Deserialize(json, objectToOverwrite.GetType(), plain);
-            using JsonDocument doc = JsonDocument.Parse(json);
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            foreach (JsonProperty prop in doc.RootElement.EnumerateObject())
-            {
-                for (Type t = objectToOverwrite.GetType(); t != null; t = t.BaseType)
-                {
-                    FieldInfo f = t.GetField(prop.Name, flags | BindingFlags.DeclaredOnly);
-                    if (f == null || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-                    f.SetValue(objectToOverwrite, f.GetValue(fresh));
-                    break;
-                }
-            }
         }
     }
 }

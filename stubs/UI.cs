@@ -13,8 +13,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {
@@ -32,9 +30,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        readonly EventSystem eventSystem;
-        public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-        public GameObject selectedObject => eventSystem != null ? eventSystem.currentSelectedGameObject : null;
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class UIBehaviour : MonoBehaviour { }
@@ -99,9 +95,6 @@ namespace UnityEngine.UI
 
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
-
-        public Mode mode;
         public Selectable selectOnUp;
         public Selectable selectOnDown;
         public Selectable selectOnLeft;
@@ -111,7 +104,7 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Navigation navigation { get; set; } = new Navigation { mode = Navigation.Mode.Explicit };
+        public Navigation navigation { get; set; }
     }
 
     public class Button : Selectable, ISubmitHandler
@@ -134,27 +127,18 @@ namespace UnityEngine.InputSystem.UI
     public class InputSystemUIInputModule : BaseInputModule
     {
         InputActionAsset actions = new DefaultInputActions().asset;
-        bool on;
         bool navigating;
 
         public InputActionAsset actionsAsset
         {
             get => actions;
-            set
-            {
-                bool wasOn = on;
-                if (wasOn) SetActions(false);
-                actions = value;
-                if (wasOn) SetActions(true);
-            }
         }
 
-        InputAction Find(string name) => actions == null ? null : actions.FindActionMap("UI")?.FindAction(name);
+        InputAction Find(string name) => actions.FindActionMap("UI")?.FindAction(name);
 
         void SetActions(bool enable)
         {
-            on = enable;
-            InputActionMap map = actions == null ? null : actions.FindActionMap("UI");
+            InputActionMap map = actions.FindActionMap("UI");
             if (map == null) return;
             if (enable) map.Enable(); else map.Disable();
             Vector2 v = Find("Navigate")?.ReadValue<Vector2>() ?? new Vector2(0, 0);
