@@ -93,7 +93,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeField; } }
         public bool activeInHierarchy { get { return activeField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
@@ -113,15 +112,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> found = new List<T>();
@@ -130,19 +120,6 @@ namespace UnityEngine
                 if (!c.destroyed && c is T t) found.Add(t);
             }
             return found.ToArray();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            if (!activeInHierarchy) return default;
-            T own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform.children)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default;
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -177,9 +154,7 @@ namespace UnityEngine
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 
         public T GetComponentInParent<T>()
         {
@@ -231,22 +206,6 @@ namespace UnityEngine
         {
             if (routine != null) routine.done = true;
         }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Host.coroutines)
-            {
-                if (co.owner == this && co.routine == routine) co.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in Host.coroutines)
-            {
-                if (co.owner == (object)this) co.done = true;
-            }
-        }
     }
 
     public class ScriptableObject : Object
@@ -254,7 +213,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentField;
         internal readonly List<Transform> children = new List<Transform>();
@@ -355,10 +314,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 
     public class RectTransform : Transform
@@ -366,7 +321,6 @@ namespace UnityEngine
         internal RectTransform() { }
 
         public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; }
     }
 
     public static class Time
@@ -381,9 +335,7 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
         public static float time { get { return (float)(inFixedStep ? fixedTimeField : timeField); } }
-        public static float fixedTime { get { return (float)fixedTimeField; } }
         public static float unscaledTime { get { return (float)unscaledField; } }
-        public static float realtimeSinceStartup { get { return (float)unscaledField; } }
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
@@ -400,21 +352,18 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { Frame, Scaled, Realtime, Fixed, Other }
+        internal enum Wait { Frame, Scaled, Realtime, Fixed }
 
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal Wait wait;
         internal double resumeAt;
         internal int lastFrame, lastFixedStep;
-        internal Coroutine other;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
     }
@@ -439,7 +388,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool IsValid() { return !string.IsNullOrEmpty(name); }
     }
 
     public static class SceneManager

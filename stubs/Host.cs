@@ -333,10 +333,6 @@ namespace UnityEngine
                     case WaitForFixedUpdate _:
                         co.wait = Coroutine.Wait.Fixed;
                         return;
-                    case Coroutine other:
-                        co.wait = Coroutine.Wait.Other;
-                        co.other = other;
-                        return;
                     case IEnumerator nested:
                         co.stack.Push(nested);
                         continue;
@@ -363,7 +359,6 @@ namespace UnityEngine
                 else if (co.wait == Coroutine.Wait.Frame) due = true;
                 else if (co.wait == Coroutine.Wait.Scaled) due = Time.timeField >= co.resumeAt - 1e-9;
                 else if (co.wait == Coroutine.Wait.Realtime) due = Time.unscaledField >= co.resumeAt - 1e-9;
-                else if (co.wait == Coroutine.Wait.Other) due = co.other.done;
                 else due = false;
                 if (due) Advance(co);
             }
