@@ -140,6 +140,5 @@ public static partial class Scenes
             ("destructiveActionMenu", toMenu), ("destructiveActionReplay", replay), ("resumeButton", resume.gameObject), ("enablePauseDelay", 0.5f),
             ("eventSystem", events), ("inputModule", module), ("sceneFadeDuration", 0.5f), ("levelTrackName", "Level" + number),
             ("optionalSecondaryFragment", number == 3 ? "Level3_Loop" : ""));
-        Log("Level" + number + " built");
     }
 }

@@ -13,7 +13,6 @@ public static class Program
 
     public static int Main()
     {
-        Scenes.Log = Console.WriteLine;
         Host.Reset();
         Scenes.RegisterAll();
         Swing.OnLatched += (latched, current, last) => Say(latched ? "latched onto " + current.name : "let go of " + last.name + ", launched at " + Player.Instance.GetComponent<Rigidbody2D>().velocity);

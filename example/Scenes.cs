@@ -1,7 +1,6 @@
 // The scenes the game loads, built by name as Unity loads them from the editor's scene files: only the objects and
 // serialized values their scripts use, with blank placeholder art and clips. Buttons are wired to the handlers
 // their scenes wire them to.
-using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -23,9 +22,6 @@ public static partial class Scenes
     {
         "SplashScreen", "Title", "Credits", "Win_Part1", "Win_Part2", "Level1", "Level2", "Level3", "Level3_Loop"
     };
-
-    // Prints what happens, for the example; the tests leave it empty.
-    public static Action<string> Log = message => { };
 
     public static void RegisterAll()
     {
