@@ -199,37 +199,31 @@ public class AudioManager : MonoBehaviour
 
     IEnumerator FadeVolume(float target, float duration)
     {
+        yield return FadeTo(target, duration);
+        fadeCorr = null;
+    }
+
+    //Moves the music's volume to the target over the duration, in real time
+    IEnumerator FadeTo(float target, float duration)
+    {
         while (musicSource.volume != target)
         {
             musicSource.volume = duration > 0 ? Mathf.MoveTowards(musicSource.volume, target, Time.unscaledDeltaTime / duration) : target;
             yield return null;
         }
-
-        fadeCorr = null;
     }
 
     IEnumerator Replace(string track, bool loop, float fadeDuration, string nextFragment)
     {
         if (musicSource.isPlaying)
-        {
-            while (musicSource.volume > 0)
-            {
-                musicSource.volume = fadeDuration > 0 ? Mathf.MoveTowards(musicSource.volume, 0, Time.unscaledDeltaTime / fadeDuration) : 0;
-                yield return null;
-            }
-        }
+            yield return FadeTo(0, fadeDuration);
 
         StopCurrentTrack();
         musicSource.volume = 0;
         SetCurrentTrack(track);
         StartTrack(loop, nextFragment);
 
-        while (musicSource.volume < 1)
-        {
-            musicSource.volume = fadeDuration > 0 ? Mathf.MoveTowards(musicSource.volume, 1, Time.unscaledDeltaTime / fadeDuration) : 1;
-            yield return null;
-        }
-
+        yield return FadeTo(1, fadeDuration);
         fadeCorr = null;
     }
 }
