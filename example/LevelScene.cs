@@ -47,7 +47,7 @@ public static partial class Scenes
         Add<Rigidbody2D>(player, ("constraints", RigidbodyConstraints2D.FreezeRotation));
         Box(player, 0.8f, 1.8f);
         Add<Player>(player, ("gravityForce", 3f), ("jumpForce", 12f), ("speed", 6f), ("terminalVelocity", -20f),
-            ("groundCheckSize", new Vector3(0.7f, 0.1f, 0)), ("groundCheckOffset", new Vector2(0, -1f)), ("headCheckOffset", new Vector2(0, 1f)),
+            ("groundCheckSize", new Vector3(0.7f, 0.01f, 0)), ("groundCheckOffset", new Vector2(0, -0.9f)), ("headCheckOffset", new Vector2(0, 1f)),
             ("collisionMask", (LayerMask)(1 << 6)), ("influenceAmount", 20f), ("maxHorizontalLaunchVel", 10f),
             ("crouchedColliderSize", new Vector2(0.8f, 1f)), ("crouchedColliderOffset", new Vector2(0, -0.4f)));
         Animator whipAnim = Obj("WhipArt", Vector2.zero, player.transform).AddComponent<Animator>();

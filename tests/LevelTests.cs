@@ -103,12 +103,13 @@ public class LevelTests : GameTest
         Host.Press(Key.D);
         Host.Run(0.34f);
         Tap(Key.Space);
-        Host.Run(0.9f);   // onto the one-way platform, still running
+        Host.Run(0.7f);   // onto the one-way platform, still running
         Assert.InRange(Cam.position.x - Body.position.x, 0.5f, 2f);
-        Assert.Equal(2.9f, Cam.position.y, 0.05f);   // up to the player, above the zone's bottom line
         Assert.Equal(-0.01f * Cam.position.x, background.position.x, 0.005f);   // parallax factor 0.5 each fixed step
-        Host.Run(0.5f);   // off its end
         Host.Release(Key.D);
+        Host.Run(1f);
+        Assert.Equal(2.9f, Cam.position.y, 0.05f);   // up to the player, above the zone's bottom line
+        Hold(Key.D, 0.5f);   // off its end
         Host.Run(1f);
         Assert.Equal(Body.position.x, Cam.position.x, 0.05f);
         Assert.Equal(2f, Cam.position.y, 0.001f);   // down to the bottom line, not the player

@@ -69,6 +69,8 @@ public class PlayerTests : GameTest
         Host.Run(1.5f);
         Assert.Equal(-20f, Body.velocity.y, 3);
         Assert.True(anim.GetFloat("Fall") < 0);
+        Assert.True(Host.RunUntil(() => Named("Sound_PlayerLand") != null, 1f));   // it lands with a sound, once on the ground
+        Assert.Equal((0.9f, 0f), (Player.Instance.transform.position.y, Body.velocity.y));
         Host.Call(PlayerArt.Instance, "PlayFootstepSound");
         Assert.Contains(new[] { 1, 2, 3, 4 }, n => Named("Sound_Footstep" + n) != null);
         Assert.Empty(Host.errors);
