@@ -1,6 +1,7 @@
-// Level1..3: one small layout; the number only picks PauseMenu's track (Level3 also plays "Level3_Loop" after it).
-// Layout (world units; the player's centre stands 0.9 above a floor, the player is 0.8 x 1.8):
-//   Ground       box x -10..60, y -2..0 (top y = 0), layer 6, tag SafeGround
+// Level1..3: one base run, to x 40 the same in each; the number picks PauseMenu's track (Level3 also plays
+// "Level3_Loop" after it) and each level's own part (Level1Scene.cs, Level2Scene.cs, Level3Scene.cs).
+// Base run (world units; the player's centre stands 0.9 above a floor, the player is 0.8 x 1.8; E is the goal's x):
+//   Ground       box x -10..E+10, y -2..0 (top y = 0), layer 6, tag SafeGround
 //   Wall         box x -10..-9, y 0..10, layer 6
 //   Player       starts at (0, 0.9), facing right; runs 6/s, jumps 2.3 high (centre peaks at 3.2, 0.8 s in the air)
 //   OneWay       centre (6, 1.5), 4 x 1: x 4..8, top y = 2.0, layer 6, tag OneWay
@@ -10,8 +11,8 @@
 //   Gem          (25, 1.9) over the Ledge, at the height of a player standing on it (bobs 0.2)
 //   Checkpoint   (30, 0.9), trigger 1 x 2
 //   Spike        (36, 0.25), trigger 1 x 0.5, tag Spike
-//   Goal         (50, 1), trigger 1 x 2 → ResultScreen
-//   Main Camera  (0, 2, -10); CameraZone "CameraZone" at (25, 5): camera lines x -1..52, y 2..10
+//   Goal         (E, 1), trigger 1 x 2 → ResultScreen; E = 50 in Level1
+//   Main Camera  (0, 2, -10); CameraZone "CameraZone" at (E/2, 5): camera lines x -1..E+2, y 2..10
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,13 +35,15 @@ public static partial class Scenes
         GameObject burst = Particles("LanternParticlesBurst"), lantern = Particles("LanternParticles");
 
         // Ground, wall, ledge and the one-way platform (built before the player: its Update must see Crouch+Jump first).
-        Box(Obj("Ground", new Vector2(25, -1), null, "SafeGround", 6), 70, 2);
+        float end = number == 1 ? 50 : number == 2 ? Level2End : Level3End;
+        Box(Obj("Ground", new Vector2(end / 2, -1), null, "SafeGround", 6), end + 20, 2);
         Box(Obj("Wall", new Vector2(-9.5f, 5), null, null, 6), 1, 10);
         Box(Obj("Ledge", new Vector2(23.5f, 0.5f), null, null, 6), 5, 1);
         GameObject oneWay = Obj("OneWay", new Vector2(6, 1.5f), null, "OneWay", 6);
         Box(oneWay, 4, 1);
         Add<SpriteRenderer>(oneWay, ("size", new Vector2(4, 1)));
         oneWay.AddComponent<OneWayPlatform>();
+        if (number == 1) TutorialAreas();
 
         // The player.
         GameObject player = Obj("Player", new Vector2(0, 0.9f), null, "Player", 7);
@@ -78,17 +81,17 @@ public static partial class Scenes
         gem.AddComponent<SpriteRenderer>();
         Add<Bob>(gem, ("verticalOffset", 0.2f), ("TimeToReachOtherPoint", 1f));
         Box(Obj("Spike", new Vector2(36, 0.25f), null, "Spike"), 1, 0.5f, true);
-        GameObject goal = Obj("Goal", new Vector2(50, 1));
+        GameObject goal = Obj("Goal", new Vector2(end, 1));
         Add<Goal>(goal, ("fadeDelay", 0.5f), ("sceneName", "ResultScreen"));
         Box(goal, 1, 2, true);
         goal.AddComponent<SpriteRenderer>();
         goal.AddComponent<ParticleSystem>();
 
         // Camera rig: one zone; lines 0 top, 1 bottom, 2 left, 3 right (where the camera's centre may go).
-        const float L = -1, R = 52, B = 2, T = 10;
-        GameObject zoneObj = Obj("CameraZone", new Vector2(25, 5), null, null, 8);
+        float L = -1, R = end + 2, B = 2, T = 10;
+        GameObject zoneObj = Obj("CameraZone", new Vector2(end / 2, 5), null, null, 8);
         Box(zoneObj, 1, 1, true);
-        CameraZone zone = Add<CameraZone>(zoneObj, ("playerDetectRangeHalfExtents", new Vector2(40, 20)),
+        CameraZone zone = Add<CameraZone>(zoneObj, ("playerDetectRangeHalfExtents", new Vector2(end / 2 + 15, 20)),
             ("lineStarts", new List<Vector2> { new Vector2(L, T), new Vector2(L, B), new Vector2(L, B), new Vector2(R, B) }),
             ("lineEnds", new List<Vector2> { new Vector2(R, T), new Vector2(R, B), new Vector2(L, T), new Vector2(R, T) }),
             ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
@@ -105,8 +108,11 @@ public static partial class Scenes
         Add<Checkpoint>(checkpoint, ("lanternParticlesBurst", burst), ("lanternParticles", lantern), ("checkpointCamZone", zone), ("checkpointNum", 0));
         checkpoint.AddComponent<Animator>();
         Box(checkpoint, 1, 2, true);
-        Add<Cheats>(Obj("Cheats", Vector2.zero), ("startingPosition", new Vector3(0, 0.9f, 0)), ("endingPosition", new Vector3(48, 0.9f, 0)),
-            ("zone1", zone), ("zone2", zone));
+        // Each level's own part past the base run (its checkpoints before Cheats, which gathers them as it starts).
+        if (number == 1) Tutorial(player.transform, grapple.GetComponent<GrapplePoint>());
+        CameraZone endZone = number == 2 ? Level2Part(zone, latch, burst, lantern) : number == 3 ? Level3Part(zone, latch, burst, lantern) : zone;
+        Add<Cheats>(Obj("Cheats", Vector2.zero), ("startingPosition", new Vector3(0, 0.9f, 0)), ("endingPosition", new Vector3(end - 2, 0.9f, 0)),
+            ("zone1", zone), ("zone2", endZone));
 
         // UI: timer, gem counter, device switcher, fade, pause menu.
         Transform canvas = UI("Canvas");
