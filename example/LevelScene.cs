@@ -19,17 +19,19 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
+    static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false) =>
+        Add<BoxCollider2D>(go, ("size", new Vector2(w, h)), ("isTrigger", trigger));
+
+    // A particles prefab: an inactive object the scene holds.
+    static GameObject Particles(string name)
+    {
+        GameObject prefab = Host.MakePrefab(Obj(name, Vector2.zero));
+        prefab.AddComponent<ParticleSystem>();
+        return prefab;
+    }
+
     static void Level(int number)
     {
-        BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false) =>
-            Add<BoxCollider2D>(go, ("size", new Vector2(w, h)), ("isTrigger", trigger));
-        GameObject Particles(string name)
-        {
-            GameObject prefab = Host.MakePrefab(Obj(name, Vector2.zero));
-            prefab.AddComponent<ParticleSystem>();
-            return prefab;
-        }
-
         Audio();
         GameObject latch = Particles("LatchParticles"), gemParts = Particles("GemParticles"), respawn = Particles("RespawnParticles");
         GameObject burst = Particles("LanternParticlesBurst"), lantern = Particles("LanternParticles");
