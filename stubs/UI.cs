@@ -52,11 +52,13 @@ namespace UnityEngine.EventSystems
             if (selected != null) Execute<ISelectHandler>(selected, h => h.OnSelect(data));
         }
 
-        // Calls the handlers of one kind on an object's active and enabled components.
+        // Gathers the handlers of one kind on an object's active and enabled components, then calls each.
         internal static void Execute<T>(GameObject target, Action<T> call) where T : class
         {
+            var handlers = new List<T>();
             foreach (var c in target.GetComponents<Component>())
-                if (c is T handler && (!(c is Behaviour b) || b.isActiveAndEnabled)) call(handler);
+                if (c is T handler && (!(c is Behaviour b) || b.isActiveAndEnabled)) handlers.Add(handler);
+            handlers.ForEach(call);
         }
 
         void OnEnable() => current = this;

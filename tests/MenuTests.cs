@@ -296,6 +296,9 @@ public class MenuTests : GameTest
         Assert.False(Playing("MenuConfirm"));
         Tap(Key.Enter);
         Assert.True(Playing("MenuConfirm"));
+        Host.Run(0.6f);   // the sound ends; Enter on the Options panel's Back
+        Tap(Key.Enter);
+        Assert.True(Playing("MenuConfirm"));
     }
 
     [Fact]
