@@ -19,6 +19,7 @@ public class ScoresPanel : MonoBehaviour
     void OnEnable()
     {
         switcher.SetIndex(0);
+        if (stats != null) ChangeDisplayStats();
     }
 
     void Start()

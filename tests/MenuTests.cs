@@ -262,6 +262,8 @@ public class MenuTests : GameTest
         Click("StatsPanel/Panel/Buttons/Button_Back");
         Assert.False(Named("StatsPanel").activeSelf);
         Assert.Same(At(Column + "Button_Stats"), Selected());
+        Click(Column + "Button_Stats");   // opened again: back on Total, with Total's numbers
+        Assert.Equal(("Total", "1:08:44", "7/15", "x3"), (Text("StatsPanel/Panel/Switcher/Text (TMP)"), Text("StatsPanel/Panel/Time"), Text("StatsPanel/Panel/Gems"), Text("StatsPanel/Panel/Deaths")));
         Assert.Empty(Host.errors);
     }
 
