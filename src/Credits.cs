@@ -60,6 +60,7 @@ public class Credits : MonoBehaviour
 
     public void ChangeScene(string sceneName)
     {
+        doOnce = true;
         DisableButtonInput();
         StartCoroutine(FadeToNextScene(sceneName));
     }

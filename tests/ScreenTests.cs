@@ -143,7 +143,11 @@ public class ScreenTests : GameTest
         y = content.anchoredPosition.y;
         Hold(Key.UpArrow, 0.5f);
         Assert.InRange(content.anchoredPosition.y - y, 20f, 30f);
+        Image fade = Named("Fade").GetComponent<Image>();
+        Assert.True(Host.RunUntil(() => content.anchoredPosition.y > 460f, 3f));
+        Tap(Key.Enter);   // Skip 0.4 s before the boundary: one fade, black when TotalsScreen loads
         Assert.True(Host.RunUntil(() => Scene() == "TotalsScreen", 6f));
+        Assert.Equal(Color.black, fade.color);
         Assert.Empty(Host.errors);
     }
 
