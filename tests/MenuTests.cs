@@ -262,6 +262,8 @@ public class MenuTests : GameTest
         Click("StatsPanel/Panel/Buttons/Button_Back");
         Assert.False(Named("StatsPanel").activeSelf);
         Assert.Same(At(Column + "Button_Stats"), Selected());
+        Click(Column + "Button_Stats");   // opened again: back on Total, with Total's numbers
+        Assert.Equal(("Total", "1:08:44", "7/15", "x3"), (Text("StatsPanel/Panel/Switcher/Text (TMP)"), Text("StatsPanel/Panel/Time"), Text("StatsPanel/Panel/Gems"), Text("StatsPanel/Panel/Deaths")));
         Assert.Empty(Host.errors);
     }
 
@@ -294,6 +296,9 @@ public class MenuTests : GameTest
         Assert.True(Playing("MenuSelect"));
         Assert.Equal(new Vector3(0, 0, -10), Named("Sound_MenuSelect").transform.position);
         Assert.False(Playing("MenuConfirm"));
+        Tap(Key.Enter);
+        Assert.True(Playing("MenuConfirm"));
+        Host.Run(0.6f);   // the sound ends; Enter on the Options panel's Back
         Tap(Key.Enter);
         Assert.True(Playing("MenuConfirm"));
     }
