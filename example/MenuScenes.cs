@@ -43,10 +43,12 @@ public static partial class Scenes
         With(script, ("timeText", Text("Time", parent)), ("gemText", Text("Gems", parent)), ("deathText", Text("Deaths", parent)));
     }
 
-    // Ajnin, running across the map and the cutscene: animator, sprite and a body that nothing pulls down.
+    // Ajnin, running across the map and the cutscene: animator, sprite, a body that nothing pulls down, and the
+    // footsteps its run animation calls, each quieter than the last.
     static void Runner(Component script, Vector2 position)
     {
         GameObject ajnin = Obj("Ajnin", position);
+        Add<PlayerHuskAnimationEvents>(ajnin, ("audioDropoffAmount", 1.25f));
         SpriteRenderer sprite = ajnin.AddComponent<SpriteRenderer>();
         sprite.sprite = Blank("Ajnin");
         With(script, ("playerAnim", ajnin.AddComponent<Animator>()), ("playerSprite", sprite), ("playerRb", ajnin.AddComponent<Rigidbody2D>()));

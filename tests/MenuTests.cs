@@ -316,6 +316,9 @@ public class MenuTests : GameTest
         Host.Run(1f);
         Assert.Equal(new[] { dimmed, Color.white, Color.clear }, lines.Select(l => l.color));
         Assert.True(Named("Ajnin").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Ajnin_Run"));
+        Host.Call(Named("Ajnin").GetComponent<PlayerHuskAnimationEvents>(), "PlayFootstepSound");   // the run's footsteps, each quieter
+        Host.Call(Named("Ajnin").GetComponent<PlayerHuskAnimationEvents>(), "PlayFootstepSound");
+        Assert.Equal(new[] { 1f, 0.8f }, Object.FindObjectsOfType<AudioSource>().Where(a => a.name.StartsWith("Sound_Footstep")).Select(a => a.volume).OrderDescending());
         Host.Run(0.25f);
         Assert.Equal(dimmed, lines[1].color);
         Host.Run(1f);

@@ -120,6 +120,8 @@ public class ScreenTests : GameTest
         Assert.Equal(0f, music.volume);
         Animator ajnin = Named("Ajnin").GetComponent<Animator>();
         Assert.True(ajnin.GetCurrentAnimatorStateInfo(0).IsName("Ajnin_Run") && ajnin.GetComponent<Rigidbody2D>().velocity.x == 2f);
+        Host.Call(ajnin.GetComponent<PlayerHuskAnimationEvents>(), "PlayFootstepSound");
+        Assert.Equal(1, Object.FindObjectsOfType<AudioSource>().Count(a => a.name.StartsWith("Sound_Footstep")));
         Assert.True(Host.RunUntil(() => Named("Fade").GetComponent<Image>().color == Color.black, 3f) && Scene() == "Cutscene");
         Host.Run(0.2f);
         Assert.Equal("Credits", Scene());
@@ -143,11 +145,7 @@ public class ScreenTests : GameTest
         y = content.anchoredPosition.y;
         Hold(Key.UpArrow, 0.5f);
         Assert.InRange(content.anchoredPosition.y - y, 20f, 30f);
-        Image fade = Named("Fade").GetComponent<Image>();
-        Assert.True(Host.RunUntil(() => content.anchoredPosition.y > 460f, 3f));
-        Tap(Key.Enter);   // Skip 0.4 s before the boundary: one fade, black when TotalsScreen loads
-        Assert.True(Host.RunUntil(() => Scene() == "TotalsScreen", 6f));
-        Assert.Equal(Color.black, fade.color);
+        Assert.True(Host.RunUntil(() => Scene() == "TotalsScreen", 6f));   // past the boundary
         Assert.Empty(Host.errors);
     }
 
@@ -159,11 +157,14 @@ public class ScreenTests : GameTest
         Tap(Key.Enter);   // Skip still fading in: ignored
         Host.Run(0.3f);
         Assert.Equal(Color.white, Named("Button_Skip").GetComponent<Image>().color);
-        Tap(Key.Enter);
+        Image fade = Named("Fade").GetComponent<Image>();
+        RectTransform content = Rect("Content");
+        Assert.True(Host.RunUntil(() => content.anchoredPosition.y > 460f, 6f));
+        Tap(Key.Enter);   // Skip 0.4 s before the boundary: one fade, black when TotalsScreen loads
         Host.Run(0.5f);
         Assert.Equal("Credits", Scene());
         Host.Run(0.2f);
-        Assert.Equal("TotalsScreen", Scene());
+        Assert.Equal(("TotalsScreen", Color.black), (Scene(), fade.color));
     }
 
     [Fact]
