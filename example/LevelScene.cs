@@ -45,7 +45,7 @@ public static partial class Scenes
         Box(oneWay, 4, 1);
         Add<SpriteRenderer>(oneWay, ("size", new Vector2(4, 1)));
         oneWay.AddComponent<OneWayPlatform>();
-        if (number == 1) TutorialAreas();
+        TriggerTutorialDrop drop = number == 1 ? DropArea() : null;
 
         // The player.
         GameObject player = Obj("Player", new Vector2(0, 0.9f), null, "Player", 7);
@@ -111,7 +111,7 @@ public static partial class Scenes
         checkpoint.AddComponent<Animator>();
         Box(checkpoint, 1, 2, true);
         // Each level's own part past the base run (its checkpoints before Cheats, which gathers them as it starts).
-        if (number == 1) Tutorial(player.transform, grapple.GetComponent<GrapplePoint>());
+        if (number == 1) Tutorial(player.transform, grapple.GetComponent<GrapplePoint>(), drop);
         CameraZone endZone = number == 2 ? Level2Part(zone, latch, burst, lantern) : number == 3 ? Level3Part(zone, latch, burst, lantern) : zone;
         Add<Cheats>(Obj("Cheats", Vector2.zero), ("startingPosition", new Vector3(0, 0.9f, 0)), ("endingPosition", new Vector3(end - 2, 0.9f, 0)),
             ("zone1", zone), ("zone2", endZone));

@@ -23,26 +23,9 @@ public class LevelTests : GameTest
         t.GetComponent<Button>().onClick.Invoke();
     }
 
-    // A prompt over the player: two keyboard and two controller frames on its icon.
-    static TutorialPrompt Prompt()
-    {
-        GameObject go = new GameObject("Prompt");
-        SpriteRenderer icon = Scenes.Obj("Icon", Vector2.zero, go.transform).AddComponent<SpriteRenderer>();
-        return Scenes.Add<TutorialPrompt>(go, ("icon", icon), ("fadeDuration", 0.2f), ("flickerDuration", 0.5f), ("verticalOffset", 0.5f),
-            ("keyboardImages", new[] { Scenes.Blank("K0"), Scenes.Blank("K1") }), ("controllerImages", new[] { Scenes.Blank("C0"), Scenes.Blank("C1") }),
-            ("target", Body), ("targetOffset", new Vector2(0, 2)));
-    }
-
-    // A tutorial trigger area (10 x 10, around the player's start unless placed elsewhere) with a 0.5 s wait.
-    static T Trigger<T>(TutorialPrompt prompt, Vector2 at = default) where T : MonoBehaviour
-    {
-        GameObject go = Scenes.Obj(typeof(T).Name, at);
-        Scenes.Add<BoxCollider2D>(go, ("size", new Vector2(10, 10)), ("isTrigger", true));
-        T trigger = Scenes.Add<T>(go, ("waitTime", 0.5f));
-        Host.Set(trigger, typeof(T) == typeof(TriggerTutorialDrop) || typeof(T) == typeof(TriggerTutorialLatch) ? "prompt0" : "prompt", prompt);
-        return trigger;
-    }
-
+    // One of Level1's tutorial prompts ("Move", "Jump", "Drop0"...), and whether a tutorial area is spent.
+    static TutorialPrompt Prompt(string name) { return Named("Prompt" + name).GetComponent<TutorialPrompt>(); }
+    static bool Spent(string area) { return !Named("TriggerTutorial" + area).GetComponent<Collider2D>().enabled; }
     static bool Shown(params TutorialPrompt[] prompts) { return System.Array.TrueForAll(prompts, p => Host.Get<SpriteRenderer>(p, "icon").color == Color.white); }
     static bool Hidden(params TutorialPrompt[] prompts) { return System.Array.TrueForAll(prompts, p => Host.Get<SpriteRenderer>(p, "icon").color == Color.clear); }
 
@@ -222,63 +205,60 @@ public class LevelTests : GameTest
     [Fact]
     public void Job20_TutorialPromptsShowAfterWaitAndHideOnceDone()
     {
-        TriggerTutorialDrop dropTrigger = null;
-        TutorialPrompt move = null, jump = null, drop = null, whip = null;
-        Host.Build(() =>
-        {
-            // The drop trigger comes before the level, as the one-way platform does: its Update must see Crouch+Jump
-            // before Player's, which clears crouched on the jump's frame.
-            Object.DontDestroyOnLoad((dropTrigger = Trigger<TriggerTutorialDrop>(null)).gameObject);
-            SceneManager.LoadScene("Level1");
-            Host.Set(dropTrigger, "prompt0", drop = Prompt());
-            Host.Set(dropTrigger, "prompt1", Prompt());
-            Host.Set(Trigger<TriggerTutorialMove>(move = Prompt()), "playerMaxHoldTime", 0.5f);
-            Trigger<TriggerTutorialJump>(jump = Prompt());
-            Trigger<TriggerTutorialWhip>(whip = Prompt());
-        });
-        Host.Run(0.4f);
-        Assert.True(Hidden(move, jump, drop, whip));
-        Host.Run(0.4f);
-        Assert.True(Shown(move, jump, drop, whip));
+        Load("Level1", 0.8f);
+        TutorialPrompt move = Prompt("Move"), jump = Prompt("Jump"), drop = Prompt("Drop0"), whip = Prompt("Whip");
+        Assert.True(Hidden(move, jump, drop, Prompt("Drop1"), whip));
+        Host.Run(0.5f);
+        Assert.True(Shown(move));   // after its 1 s wait
+        Hold(Key.D, 0.4f);   // into the jump area, moving past the move prompt's 0.3 s
+        Assert.True(Hidden(jump));
+        Host.Run(0.6f);
+        Assert.True(Hidden(move) && Shown(jump));
+        Host.Press(Key.D);
         Tap(Key.Space);
-        Host.Run(1f);
-        Assert.True(Hidden(jump) && Shown(move, drop, whip));
-        Assert.False(Named("TriggerTutorialJump").GetComponent<Collider2D>().enabled);   // spent
+        Host.Run(0.5f);   // onto the one-way platform
+        Host.Release(Key.D);
+        Host.Run(0.8f);
+        Assert.True(Hidden(jump) && Spent("Jump") && Shown(drop, Prompt("Drop1")));
         Host.Press(Key.S);
         Host.Run(0.1f);
-        Tap(Key.Space);
+        Tap(Key.Space);   // drop through
         Host.Release(Key.S);
+        Hold(Key.D, 0.8f);   // into the whip area
+        Assert.True(Hidden(drop) && Spent("Drop"));
+        Host.Run(0.8f);
+        Assert.True(Shown(whip));
         Tap(Key.J);
-        Host.Run(0.5f);
-        Assert.True(Hidden(drop, whip) && Shown(move));
-        Hold(Key.D, 0.6f);   // past playerMaxHoldTime
         Host.Run(0.3f);
-        Assert.True(Hidden(move));
+        Assert.True(Hidden(whip) && Spent("Whip"));
         Assert.Empty(Host.errors);
     }
 
     [Fact]
     public void Job20_LatchAndSwingPrompts()
     {
-        Load("Level1", 1f);
-        TutorialPrompt latch = null, swing = null;
-        Host.Build(() =>
+        Load("Level1", 0.5f);
+        TutorialPrompt latch = Prompt("Latch0"), swing = Prompt("Swing");
+        void Latch()   // a standing jump and whip
         {
-            GameObject go = Scenes.Obj("NearPoint", new Vector2(2.5f, 1.8f));   // within the whip's reach
-            Scenes.Add<BoxCollider2D>(go, ("size", Vector2.one), ("isTrigger", true));
-            GrapplePoint point = Scenes.Add<GrapplePoint>(go, ("radius", 3f), ("minDistance", 1f), ("latchParticles", Named("LatchParticles")));
-            TriggerTutorialLatch latchTrigger = Trigger<TriggerTutorialLatch>(latch = Prompt(), new Vector2(40, 0));
-            Host.Set(latchTrigger, "prompt1", Prompt());
-            Host.Set(latchTrigger, "grapplePoint", point);
-            Host.Set(Trigger<TriggerTutorialSwing>(swing = Prompt()), "grapplePoint", point);
-        });
-        Tap(Key.J);
-        Assert.True(Swing.Instance.isSwinging);
-        Host.Run(0.8f);
-        Assert.True(Shown(swing) && Hidden(latch));
-        Tap(Key.Space);   // let go before reaching the latch trigger
-        Host.Run(0.8f);
-        Assert.True(Hidden(swing) && Shown(latch));
+            Tap(Key.Space);
+            Host.Run(0.25f);
+            Tap(Key.J);
+            Host.Run(0.1f);
+            Assert.True(Swing.Instance.isSwinging);
+        }
+        Hold(Key.D, 2.3f);   // under the grapple point
+        Latch();
+        Tap(Key.Space);   // let go at once, before swinging into the latch area
+        Host.Run(1f);
+        Assert.True(Hidden(swing) && Shown(latch, Prompt("Latch1")));
+        Latch();
+        Host.Run(0.5f);
+        Assert.True(Shown(swing) && Hidden(latch));   // latching again hides the latch prompts
+        Host.Run(0.5f);   // into the latch area
+        Tap(Key.Space);
+        Host.Run(0.5f);
+        Assert.True(Hidden(swing, latch) && Spent("Latch"));
         Assert.Empty(Host.errors);
     }
 
@@ -286,23 +266,22 @@ public class LevelTests : GameTest
     public void TutorialPrompt_FollowsFlickersAndSwitchesArt()
     {
         Load("Level1", 1f);
-        TutorialPrompt prompt = null;
-        Host.Build(() => prompt = Prompt());
+        TutorialPrompt prompt = Prompt("Move");
         SpriteRenderer icon = Host.Get<SpriteRenderer>(prompt, "icon");
         Hold(Key.D, 0.3f);
         Assert.Equal((Vector2)Body.position + new Vector2(0, 2), (Vector2)prompt.transform.position);
-        Assert.Equal("K0", icon.sprite.name);
+        Assert.Equal("MoveK0", icon.sprite.name);
         Host.Run(0.3f);
-        Assert.Equal("K1", icon.sprite.name);   // flickers every 0.5 s
+        Assert.Equal("MoveK1", icon.sprite.name);   // flickers every 0.5 s
         Gamepad pad = InputSystem.AddDevice<Gamepad>();
-        Assert.Equal("C1", icon.sprite.name);
+        Assert.Equal("MoveC1", icon.sprite.name);
         Tap(Key.A);
-        Assert.Equal("K1", icon.sprite.name);
+        Assert.Equal("MoveK1", icon.sprite.name);
         Host.Press(pad.buttonSouth);
         Host.Step();
-        Assert.Equal("C1", icon.sprite.name);
+        Assert.Equal("MoveC1", icon.sprite.name);
         InputSystem.RemoveDevice(pad);
-        Assert.Equal("K1", icon.sprite.name);
+        Assert.Equal("MoveK1", icon.sprite.name);
     }
 
     [Fact]
