@@ -25,9 +25,9 @@ public class PlayerTests : GameTest
     static float Distance() { return Host.Get<float>(Swing.Instance, "distanceFromPoint"); }
 
     // The proven timing: from x 12 a running jump, the whip 0.25 s in latches onto "GrapplePoint".
-    static void Latch()
+    static void Latch(float x = 12)
     {
-        Player.Instance.transform.position = new Vector3(12, 0.9f, 0);
+        Player.Instance.transform.position = new Vector3(x, 0.9f, 0);
         Host.Press(Key.D);
         Tap(Key.Space);
         Host.Run(0.25f);
@@ -140,6 +140,22 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void Job10_ShiftPointsMoveOnEachWhip()
+    {
+        Load("Level3", 1f);
+        Transform point1 = Named("ShiftPoint1").transform, point2 = Named("ShiftPoint2").transform;
+        bool At(float y) => Host.RunUntil(() => point1.position.y == y && point2.position.y == y, 3f);
+        // Each whip shifts them down into reach; they go back up; a respawn puts them back at once.
+        Tap(Key.J);
+        Assert.True(At(4.3f) && At(6.5f));
+        Tap(Key.J);
+        Assert.True(At(4.3f));
+        Host.Call(PlayerDeath.Instance, "PlayerRespawn");
+        Assert.True(point1.position == new Vector3(74, 6.5f, 0) && point2.position == new Vector3(78, 6.5f, 0));
+        Assert.Empty(Host.errors);
+    }
+
+    [Fact]
     public void Job11_LatchSwingLetGo()
     {
         Load("Level1", 1f);
@@ -185,53 +201,34 @@ public class PlayerTests : GameTest
         Assert.Empty(Host.errors);
     }
 
-    // A ramp-up and a pulley on the level's grapple point, a moving grapple point and a MovePoint off to the side.
-    static void BuildMechanisms()
+    // Level3's moving grapple point and MovePoint go back and forth at y 4.3.
+    static bool Reaches(string name, float x)
     {
-        GameObject point = Named("GrapplePoint");
-        Host.Build(() =>
-        {
-            Obj("Image", 0, 0, point.transform).AddComponent<SpriteRenderer>();
-            Scenes.Add<RampUp>(Obj("RampUp", 17, 6), ("grapplePoint", point.transform), ("startingPoint", Obj("R1", 16, 4.3f).transform),
-                ("endingPoint", Obj("R2", 18.5f, 4.3f).transform), ("startUpDelay", 0.3f), ("returnDelay", 0.3f), ("acceleration", 20f),
-                ("maxSpeed", 10f), ("swingAcceleration", 100f), ("swingVelocityFactor", 350f), ("subtleSwingVelocityFactor", 50f),
-                ("returnSpeed", 5f), ("shakeDuration", 0.1f), ("maxShakeRadius", 0.1f));
-            GameObject barrier = Obj("Barrier", 30, 12);
-            Obj("BottomBlock", 0, 0, barrier.transform);
-            barrier.AddComponent<LineRenderer>();
-            Scenes.Add<Pulley>(barrier, ("grapplePoint", point.GetComponent<GrapplePoint>()), ("barrierOffset", new Vector2(0, 2)),
-                ("moveSpeed", 10f), ("returnSpeed", 10f), ("ropePoints", new Vector3[2]));
-            Scenes.Add<MovingGrapplePoint>(Obj("MovingGrapple", 40, 6), ("grapplePoint", Obj("MovingPoint", 40, 6).transform),
-                ("point1", Obj("M1", 40, 6).transform), ("point2", Obj("M2", 44, 6).transform), ("TimeToReachOtherPoint", 0.5f));
-            Scenes.Add<MovePoint>(Obj("Mover", 40, 8), ("pos1", new Vector3(40, 8, 0)), ("pos2", new Vector3(44, 8, 0)), ("TimeToReachOtherPoint", 0.5f));
-        });
+        return Host.RunUntil(() => Vector2.Distance(Named(name).transform.position, new Vector2(x, 4.3f)) < 0.05f, 2f);
     }
 
     [Fact]
     public void Job12_GrappleMechanisms()
     {
-        Load("Level1", 1f);
-        BuildMechanisms();
-        Transform point = Named("GrapplePoint").transform, barrier = Named("Barrier").transform;
-        Host.Run(0.5f);
-        Assert.True(Vector2.Distance(Named("MovingPoint").transform.position, new Vector2(44, 6)) < 0.05f);
-        Assert.True(Vector2.Distance(Named("Mover").transform.position, new Vector2(44, 8)) < 0.05f);
-        Host.Run(0.5f);
-        Assert.True(Vector2.Distance(Named("MovingPoint").transform.position, new Vector2(40, 6)) < 0.05f);
-        Assert.True(Vector2.Distance(Named("Mover").transform.position, new Vector2(40, 8)) < 0.05f);
-        Latch();
-        Host.Run(0.25f);
-        Assert.Equal(new Vector3(30, 14, 0), barrier.position);
+        Load("Level3", 1f);
+        Transform point = Named("RampPoint").transform, barrier = Named("Barrier").transform;
+        Assert.True(Reaches("MovingPoint", 62) && Reaches("MovingPoint", 58) && Reaches("MovePoint", 70) && Reaches("MovePoint", 68));
+        Latch(40);
         Assert.True(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
         // The ramp pushes its point to the end and boosts the swing past its usual cap, then brings it back.
         Assert.True(Host.RunUntil(() => Mathf.Abs(Gravitational()) > 250, 2f));
-        Assert.Equal(18.5f, point.position.x, 3);
-        Assert.True(Host.RunUntil(() => point.position.x == 16, 2f));
+        Assert.Equal(46.5f, point.position.x, 3);
+        Assert.True(Host.RunUntil(() => point.position.x == 44, 2f));
         Assert.False(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
         Assert.True(Swing.Instance.isSwinging);
         Tap(Key.Space);
-        Host.Run(0.3f);
-        Assert.Equal(new Vector3(30, 12, 0), barrier.position);
+        Assert.True(Host.RunUntil(() => !Swing.Instance.CurrentlyLaunching(), 3f));
+        // The pulley's point lifts the barrier in the way while latched and lowers it after.
+        Latch(80);
+        Host.Run(0.8f);
+        Assert.Equal(new Vector3(87, 6, 0), barrier.position);
+        Tap(Key.Space);
+        Assert.True(Host.RunUntil(() => barrier.position == new Vector3(87, 2, 0), 3f));
         Assert.Empty(Host.errors);
     }
 
