@@ -149,6 +149,7 @@ public class Swing : MonoBehaviour
         GrapplePoint lastGrapplePoint = currentGrapplePoint;
 
         isSwinging = false;
+        RevertVelocityCaps();
         Player.Instance.pc.Main.Swing.Disable();
         Player.Instance.pc.Main.Pull.Disable();
 

@@ -221,11 +221,17 @@ public class PlayerTests : GameTest
         Assert.True(Host.RunUntil(() => point.position.x == 44, 2f));
         Assert.False(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
         Assert.True(Swing.Instance.isSwinging);
+        // Let go at the next push's boost: a later swing on an ordinary point has the usual cap (#13).
+        Assert.True(Host.RunUntil(() => Mathf.Abs(Gravitational()) > 250, 2f));
         Tap(Key.Space);
         Assert.True(Host.RunUntil(() => !Swing.Instance.CurrentlyLaunching(), 3f));
         // The pulley's point lifts the barrier in the way while latched and lowers it after.
         Latch(80);
-        Host.Run(0.8f);
+        Host.Press(Key.D);
+        float top = 0;
+        Host.RunUntil(() => (top = Mathf.Max(top, Mathf.Abs(Gravitational()))) < 0, 0.8f);
+        Host.Release(Key.D);
+        Assert.Equal(250f, top);
         Assert.Equal(new Vector3(87, 6, 0), barrier.position);
         Tap(Key.Space);
         Assert.True(Host.RunUntil(() => barrier.position == new Vector3(87, 2, 0), 3f));
