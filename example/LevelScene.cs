@@ -12,7 +12,7 @@
 //   Checkpoint   (30, 0.9), trigger 1 x 2
 //   Spike        (36, 0.25), trigger 1 x 0.5, tag Spike
 //   Goal         (E, 1), trigger 1 x 2 → ResultScreen; E = 50 in Level1
-//   Main Camera  (0, 2, -10); CameraZone "CameraZone" at (E/2, 5): camera lines x -1..E+2, y 2..10
+//   Main Camera  (0, 2, -10); CameraZone "CameraZone" at (E/2, 5): camera lines x -1..E+2 (Level2: to its split), y 2..10
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -90,10 +90,10 @@ public static partial class Scenes
         goal.AddComponent<ParticleSystem>();
 
         // Camera rig: one zone; lines 0 top, 1 bottom, 2 left, 3 right (where the camera's centre may go).
-        float L = -1, R = end + 2, B = 2, T = 10;
-        GameObject zoneObj = Obj("CameraZone", new Vector2(end / 2, 5), null, null, 8);
+        float L = -1, R = number == 2 ? Level2Split - 8 : end + 2, B = 2, T = 10, S = number == 2 ? Level2Split : end + 15;   // S: the player detected left of it
+        GameObject zoneObj = Obj("CameraZone", new Vector2((S - 15) / 2, 5), null, null, 8);
         Box(zoneObj, 1, 1, true);
-        CameraZone zone = Add<CameraZone>(zoneObj, ("playerDetectRangeHalfExtents", new Vector2(end / 2 + 15, 20)),
+        CameraZone zone = Add<CameraZone>(zoneObj, ("playerDetectRangeHalfExtents", new Vector2((S + 15) / 2, 20)),
             ("lineStarts", new List<Vector2> { new Vector2(L, T), new Vector2(L, B), new Vector2(L, B), new Vector2(R, B) }),
             ("lineEnds", new List<Vector2> { new Vector2(R, T), new Vector2(R, B), new Vector2(L, T), new Vector2(R, T) }),
             ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
