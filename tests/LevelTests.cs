@@ -71,24 +71,39 @@ public class LevelTests : GameTest
     [Fact]
     public void Job15_DeathRespawnsAtTheLitCheckpoint()
     {
-        Load("Level1", 1f);
-        Checkpoint checkpoint = Find<Checkpoint>();
-        checkpoint.pointLeft = true;
-        Body.position = new Vector3(28, 0.9f, 0);
+        Load("Level2", 1f);
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);   // to the checkpoint at x 30, then over the spike up to Level2's Block: the whip breaks it
+        Host.Release(Key.LeftShift);
         Host.Press(Key.D);
-        Assert.True(Host.RunUntil(() => StoredValues.deaths == 1, 2f));   // through the checkpoint into the spike
+        Host.Run(0.6f);
+        Tap(Key.Space);
+        Host.Run(1.4f);
         Host.Release(Key.D);
+        Tap(Key.J);
+        Host.Run(0.4f);
+        GameObject block = Named("Block");
+        Assert.False(block.GetComponent<BoxCollider2D>().enabled);
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);   // on to the second checkpoint, in the end's zone
+        Host.Release(Key.LeftShift);
+        Checkpoint checkpoint = Named("Checkpoint2").GetComponent<Checkpoint>();
+        Host.Press(Key.A);
+        Assert.True(Host.RunUntil(() => StoredValues.deaths == 1, 2f));   // back left into the spikes under the swing, in the first zone
+        Host.Release(Key.A);
+        Assert.True(PlayerArt.Instance.spr.flipX);
+        Assert.NotSame(checkpoint.checkpointCamZone, CameraBounds.Instance.currCamZone);
         Vector3 hit = Body.position;
         Host.Step();
         Assert.True(checkpoint.GetComponent<Animator>().GetBool("ToggleLight"));
         Assert.NotEqual(hit.y, Cam.position.y);   // the camera shakes about the player
         Assert.InRange(Cam.position.y, hit.y - 0.2f, hit.y + 0.2f);
-        Host.Run(0.6f);   // knocked up and back, spinning, fading out
-        Assert.True(Body.position.y > hit.y + 0.5f && Body.position.x < hit.x && Body.eulerAngles.z != 0 && FadeAlpha > 0.3f);
-        CameraBounds.Instance.currCamZone = null;
+        Host.Run(0.6f);   // knocked up and back (facing left: to the right), spinning, fading out
+        Assert.True(Body.position.y > hit.y + 0.5f && Body.position.x > hit.x && Body.eulerAngles.z != 0 && FadeAlpha > 0.3f);
         Assert.True(Host.RunUntil(() => Body.position == checkpoint.transform.position, 1f));
         Assert.Same(checkpoint.checkpointCamZone, CameraBounds.Instance.currCamZone);
-        Assert.True(PlayerArt.Instance.spr.flipX);   // facing the checkpoint's way
+        Assert.False(PlayerArt.Instance.spr.flipX);   // facing the checkpoint's way (pointLeft false)
+        Assert.True(block.GetComponent<BoxCollider2D>().enabled && block.GetComponent<SpriteRenderer>().enabled);
         Host.Run(1f);
         Assert.True(FadeAlpha == 0 && Body.eulerAngles.z == 0 && Player.Instance.pc.Main.enabled);
         Assert.Equal(1, StoredValues.deaths);
@@ -345,19 +360,26 @@ public class LevelTests : GameTest
     [Fact]
     public void Job22_CheatsJumpBetweenCheckpoints()
     {
-        Load("Level1", 1f);
+        Load("Level2", 1f);
+        CameraZone start = CameraBounds.Instance.currCamZone, end = Named("CameraZone2").GetComponent<CameraZone>();
         Host.Press(Key.LeftShift);
         Tap(Key.Equals);
         Assert.Equal((new Vector3(30, 0.9f, 0), 30f), (Body.position, Cam.position.x));
-        Tap(Key.Equals);   // past the last checkpoint: the end
-        Assert.Equal((new Vector3(48, 0.9f, 0), new Vector3(48, 0.9f, -10)), (Body.position, Cam.position));
-        Body.position = new Vector3(45, 0.9f, 0);
+        Tap(Key.Equals);   // Level2's second checkpoint
+        Assert.Equal(new Vector3(60.5f, 0.9f, 0), Body.position);
+        Host.Run(1.5f);   // the camera glides into the second zone
+        Tap(Key.Equals);   // past the last checkpoint: the end, in the end's zone
+        Assert.Equal((new Vector3(93, 0.9f, 0), new Vector3(93, 0.9f, -10), end), (Body.position, Cam.position, CameraBounds.Instance.currCamZone));
+        Body.position = new Vector3(90, 0.9f, 0);
         Tap(Key.Equals);   // nothing further
-        Assert.Equal(45f, Body.position.x);
+        Assert.Equal(90f, Body.position.x);
+        Tap(Key.Minus);
+        Assert.Equal(60.5f, Body.position.x);
         Tap(Key.Minus);
         Assert.Equal(30f, Body.position.x);
-        Tap(Key.Minus);   // before the first: the start
-        Assert.Equal((new Vector3(0, 0.9f, 0), new Vector3(0, 0.9f, -10)), (Body.position, Cam.position));
+        Host.Run(1.5f);   // back into the first zone
+        Tap(Key.Minus);   // before the first: the start, in the first zone
+        Assert.Equal((new Vector3(0, 0.9f, 0), new Vector3(0, 0.9f, -10), start), (Body.position, Cam.position, CameraBounds.Instance.currCamZone));
     }
 
     [Fact]
@@ -389,26 +411,20 @@ public class LevelTests : GameTest
     [Fact]
     public void CameraBounds_MovesToTheNextZone()
     {
-        CameraZone next = null;
-        Host.Build(() =>
-        {
-            SceneManager.LoadScene("Level1");   // with a second zone to the right: CameraBounds finds the zones as it starts
-            Named("CameraZone").GetComponent<CameraZone>().playerDetectRangeHalfExtents = new Vector2(15, 20);   // x 10..40
-            GameObject go = Scenes.Obj("CameraZone2", new Vector2(55, 5), null, null, 8);
-            Scenes.Add<BoxCollider2D>(go, ("size", Vector2.one), ("isTrigger", true));
-            next = Scenes.Add<CameraZone>(go, ("playerDetectRangeHalfExtents", new Vector2(15, 20)),
-                ("lineStarts", new List<Vector2> { new Vector2(50, 10), new Vector2(50, 2), new Vector2(50, 2), new Vector2(70, 2) }),
-                ("lineEnds", new List<Vector2> { new Vector2(70, 10), new Vector2(70, 2), new Vector2(50, 10), new Vector2(70, 10) }),
-                ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
-        });
-        Body.position = new Vector3(37, 0.9f, 0);
+        Load("Level2", 1f);
+        CameraZone next = Named("CameraZone2").GetComponent<CameraZone>();
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);
+        Tap(Key.Equals);   // to Level2's second checkpoint (x 60.5), just inside its second zone (from x 59)
+        Host.Release(Key.LeftShift);
+        Hold(Key.A, 0.4f);   // back into the first zone
         Host.Run(1f);
         Assert.NotSame(next, CameraBounds.Instance.currCamZone);
-        Hold(Key.D, 0.6f);   // into the next zone: the camera glides to its nearest corner
+        Hold(Key.D, 0.3f);   // into the next zone: the camera glides to its nearest corner
         Assert.Same(next, CameraBounds.Instance.currCamZone);
         Assert.True(CameraBounds.Instance.switchingZones);
         Host.Run(1.5f);
-        Assert.Equal((50f, 2f), (Cam.position.x, Cam.position.y));
+        Assert.Equal((67f, 2f), (Cam.position.x, Cam.position.y));
         Assert.False(CameraBounds.Instance.haltNormalBehavior);
         Assert.Empty(Host.errors);
     }
@@ -416,29 +432,23 @@ public class LevelTests : GameTest
     [Fact]
     public void Checkpoint_OnlyTheLastTouchedIsCurrent()
     {
-        Checkpoint second = null;
-        Host.Build(() =>
-        {
-            SceneManager.LoadScene("Level1");   // with a second checkpoint: all wake before any starts
-            GameObject go = Scenes.Obj("Checkpoint2", new Vector2(40, 0.9f));
-            Scenes.Add<BoxCollider2D>(go, ("size", new Vector2(1, 2)), ("isTrigger", true));
-            go.AddComponent<Animator>();
-            second = Scenes.Add<Checkpoint>(go, ("lanternParticlesBurst", Named("LanternParticlesBurst")), ("lanternParticles", Named("LanternParticles")));
-        });
-        Host.Run(0.5f);
-        Checkpoint first = Named("Checkpoint").GetComponent<Checkpoint>();
+        Load("Level2", 0.5f);
+        Checkpoint first = Named("Checkpoint").GetComponent<Checkpoint>(), second = Named("Checkpoint2").GetComponent<Checkpoint>();
         Assert.Null(Checkpoint.FindCurrentCheckpoint());
-        Body.position = new Vector3(40, 0.9f, 0);
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);
+        Tap(Key.Equals);   // to Level2's second checkpoint
         Host.Run(0.1f);
         Assert.Same(second, Checkpoint.FindCurrentCheckpoint());
-        Body.position = new Vector3(30, 0.9f, 0);
+        Tap(Key.Minus);   // back to the first
+        Host.Release(Key.LeftShift);
         Host.Run(0.1f);
         Assert.Same(first, Checkpoint.FindCurrentCheckpoint());
         Assert.False(second.currentCheckpoint || second.GetComponent<Animator>().GetBool("ToggleLight"));
         Assert.Equal(new Vector3(30, 1.4f, 0), Named("LanternParticles(Clone)").transform.position);   // one lantern, moved
-        Body.position = new Vector3(36, 0.9f, 0);   // onto the spike: back at the last lit, not the furthest
-        Host.Run(2f);
-        Assert.Equal(new Vector3(30, 0.9f, 0), Body.position);
+        Hold(Key.D, 1.5f);   // into the spike: back at the last lit, not the furthest
+        Host.Run(1.5f);
+        Assert.Equal((1, new Vector3(30, 0.9f, 0)), (StoredValues.deaths, Body.position));
     }
 
     [Fact]

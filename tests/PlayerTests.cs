@@ -76,66 +76,49 @@ public class PlayerTests : GameTest
         Assert.Empty(Host.errors);
     }
 
-    // A breakable block, a lever moving a switching grapple, hint particles and a Shift point; the first three in reach of the whip.
-    static void BuildWhipTargets()
-    {
-        Host.Build(() =>
-        {
-            GameObject prefab = Host.MakePrefab(Obj("BreakParticles", 0, 0));
-            GameObject block = Obj("Block", 1.2f, 1.4f);
-            Box(block, 0.4f, 0.4f);
-            block.AddComponent<SpriteRenderer>();
-            Scenes.Add<Breakable>(block, ("particlesPrefab", prefab));
-            GameObject point = Obj("SwitchPoint", 10, 6), path = Obj("Path", 11, 6);
-            path.AddComponent<SpriteRenderer>();
-            SwitchingGrapple switching = Scenes.Add<SwitchingGrapple>(Obj("SwitchingGrapple", 10, 6), ("grapplePoint", point.transform),
-                ("point1", Obj("P1", 10, 6).transform), ("point2", Obj("P2", 12, 6).transform), ("path", path.GetComponent<SpriteRenderer>()), ("speed", 10f));
-            GameObject lever = Obj("Lever", 2, 1.4f);
-            Box(lever, 0.4f, 0.4f, true);
-            Switch sw = Scenes.Add<Switch>(lever, ("leverHandle", Obj("Handle", 0, 0, lever.transform).transform), ("rotationalSpeed", 360f),
-                ("particlesPrefab", prefab), ("shakeDuration", 0.3f), ("angleRange", 10f));
-            Host.Get<UnityEvent>(sw, "onHit").AddListener(switching.StartMove);
-            GameObject hint = Obj("Hint", 2.6f, 1.4f);
-            Box(hint, 0.4f, 0.4f, true);
-            Scenes.Add<HintParticles>(hint, ("particles", Obj("HintSystem", 0, 0, hint.transform).AddComponent<ParticleSystem>()));
-            GameObject shifted = Obj("ShiftPoint", 20, 8);
-            Obj("Image", 0, 0, shifted.transform);
-            Scenes.Add<Shift>(Obj("Shift", 21, 8), ("grapplePoint", shifted.transform), ("startingPoint", Obj("S1", 20, 8).transform),
-                ("endingPoint", Obj("S2", 22, 8).transform), ("delayTime", 0.2f), ("acceleration", 40f), ("maxSpeed", 20f), ("returnSpeed", 10f),
-                ("shakeDuration", 0.1f), ("maxShakeRadius", 0.1f));
-        });
-    }
-
     [Fact]
     public void Job10_WhipAndWhatItHits()
     {
-        Load("Level1", 1f);
-        BuildWhipTargets();
+        Load("Level2", 1f);
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);   // to the checkpoint at x 30, then over the spike up to Level2's Block in the way
+        Host.Release(Key.LeftShift);
+        Host.Press(Key.D);
+        Host.Run(0.6f);
+        Tap(Key.Space);
+        Host.Run(1.4f);
+        Host.Release(Key.D);
         Tap(Key.J);
         Assert.True(Whip.Instance.IsWhipOut() && PlayerArt.Instance.GetAnimator().GetBool("Whipping"));
         Assert.True(PlayerArt.Instance.GetWhipAnimator().GetCurrentAnimatorStateInfo(0).IsName("Whip"));
         Host.Run(0.2f);
-        Assert.True(Named("ShiftPoint").transform.position.x > 21);
-        Assert.True(Named("BreakParticles(Clone)") != null && Named("Sound_BlockBreak") != null && Named("Sound_LeverFlick") != null);
+        Assert.True(Named("BreakParticles(Clone)") != null && Named("Sound_BlockBreak") != null);
         Host.Run(0.3f);
         Assert.False(Whip.Instance.IsWhipOut() || PlayerArt.Instance.GetAnimator().GetBool("Whipping"));
         GameObject block = Named("Block");
         Assert.False(block.GetComponent<BoxCollider2D>().enabled || block.GetComponent<SpriteRenderer>().enabled);
-        Assert.Equal(-45f, Mathf.DeltaAngle(0, Named("Handle").transform.localEulerAngles.z), 1);
-        Assert.Equal(new Vector3(12, 6, 0), Named("SwitchPoint").transform.position);
+        Transform point = Named("SwitchPoint").transform, handle = Named("LeverHandle").transform;
+        Hold(Key.D, 0.35f);   // under Block2, the Lever and its hint particles in reach
+        Tap(Key.J);
+        Host.Run(0.2f);
+        Assert.NotNull(Named("Sound_LeverFlick"));
+        Host.Run(0.3f);
+        Assert.Equal(-45f, Mathf.DeltaAngle(0, handle.localEulerAngles.z), 1);
+        Assert.Equal(Named("SP2").transform.position, point.position);
         Assert.False(Named("HintSystem").GetComponent<ParticleSystem>().isPlaying);
         // The player walks into the lever: it jams and does not flip.
         Hold(Key.D, 0.4f);
         Host.Step();
         Assert.NotNull(Named("Sound_LeverJammed"));
-        Assert.Equal(new Vector3(12, 6, 0), Named("SwitchPoint").transform.position);
-        // The shifted point is back; a respawn restores the block, the lever and the switching grapple.
-        Assert.Equal(new Vector3(20, 8, 0), Named("ShiftPoint").transform.position);
-        Host.Call(PlayerDeath.Instance, "PlayerRespawn");
-        Host.Run(0.5f);
+        Assert.Equal(Named("SP2").transform.position, point.position);
+        // On into the spikes under the swing: the respawn restores the block, the lever and the switching grapple.
+        Host.Press(Key.D);
+        Assert.True(Host.RunUntil(() => StoredValues.deaths == 1, 2f));
+        Host.Release(Key.D);
+        Host.Run(2f);
         Assert.True(block.GetComponent<BoxCollider2D>().enabled && block.GetComponent<SpriteRenderer>().enabled);
-        Assert.Equal(new Vector3(10, 6, 0), Named("SwitchPoint").transform.position);
-        Assert.Equal(0f, Mathf.DeltaAngle(0, Named("Handle").transform.localEulerAngles.z), 1);
+        Assert.Equal(Named("SP1").transform.position, point.position);
+        Assert.Equal(0f, Mathf.DeltaAngle(0, handle.localEulerAngles.z), 1);
         Assert.Empty(Host.errors);
     }
 
@@ -235,31 +218,6 @@ public class PlayerTests : GameTest
         Assert.Empty(Host.errors);
     }
 
-    // A moving platform carrying the player, two sets of popping tiles and a bobbing object.
-    static void BuildPlatforms()
-    {
-        Host.Build(() =>
-        {
-            GameObject moving = Obj("MovingPlatform", 40, 1);
-            moving.AddComponent<Animator>();
-            GameObject platform = Obj("Platform", 0, 0, moving.transform);
-            Box(platform, 3, 0.5f, false, 6);
-            platform.AddComponent<MakeChildOnCollision>();
-            Scenes.Add<MovingPlatform>(moving, ("platform", platform.transform), ("point1", Obj("MP1", 40, 1).transform),
-                ("point2", Obj("MP2", 44, 1).transform), ("TimeToReachOtherPoint", 1f), ("delayAtDestination", 0.5f));
-            Transform[] tiles = new Transform[2];
-            for (int i = 0; i < 2; i++)
-            {
-                tiles[i] = Obj("Tile" + (i + 1), 46 + i, 5).transform;
-                tiles[i].gameObject.AddComponent<Animator>();
-                Box(tiles[i].gameObject, 1, 1);
-                tiles[i].gameObject.AddComponent<TilePop>();
-            }
-            Scenes.Add<TilePopManager>(Obj("TilePops", 46, 5), ("tileSet1", new[] { tiles[0] }), ("tileSet2", new[] { tiles[1] }), ("duration", 0.5f));
-            Scenes.Add<Bob>(Obj("Bobber", 46, 8), ("verticalOffset", 0.5f), ("TimeToReachOtherPoint", 0.5f));
-        });
-    }
-
     static bool Playing(string tile, string state)
     {
         return Named(tile).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
@@ -268,28 +226,36 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job13_Platforms()
     {
-        Load("Level1", 1f);
-        Player.Instance.transform.position = new Vector3(40, 2.3f, 0);
-        BuildPlatforms();
-        Host.Step();
+        Load("Level2");
         Assert.True(Playing("Tile1", "TileOut1") && Playing("Tile2", "TileIn1"));
-        Host.Run(0.5f);
+        Assert.Equal(1.7f, Named("Gem").transform.position.y, 1);   // the base run's gem bobs
+        Host.Run(1f);
         Assert.True(Playing("Tile1", "TileIn1") && Playing("Tile2", "TileOut1"));
-        Assert.Equal(8.5f, Named("Bobber").transform.position.y, 1);
-        Transform platform = Named("Platform").transform;
-        Assert.Equal(platform, Player.Instance.transform.parent);
-        float offset = Player.Instance.transform.position.x - platform.position.x;
-        Host.Run(0.5f);
-        Assert.Equal(7.5f, Named("Bobber").transform.position.y, 1);
-        Assert.Equal(44f, platform.position.x, 2);
-        Assert.Equal(44f + offset, Player.Instance.transform.position.x, 2);
-        Host.Run(0.3f);
-        Assert.Equal(44f, platform.position.x, 2);
+        Assert.Equal(2.1f, Named("Gem").transform.position.y, 1);
         TilePop tile = Named("Tile1").GetComponent<TilePop>();
         Host.Call(tile, "ToggleCollider", 0);
         Assert.Equal(Vector2.zero, tile.GetComponent<BoxCollider2D>().size);
         Host.Call(tile, "ToggleCollider", 1);
         Assert.Equal(Vector2.one, tile.GetComponent<BoxCollider2D>().size);
+        // From the second checkpoint onto Level2's moving platform, back at its start (x 64): it pauses, then carries the player.
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);
+        Tap(Key.Equals);
+        Host.Release(Key.LeftShift);
+        Transform platform = Named("Platform").transform;
+        Assert.True(Host.RunUntil(() => platform.position.x == 64, 6f));
+        Host.Press(Key.D);
+        Tap(Key.Space);
+        Host.Run(0.5f);
+        Host.Release(Key.D);
+        Host.Run(0.4f);
+        Assert.Equal((64f, platform), (platform.position.x, Player.Instance.transform.parent));
+        float offset = Player.Instance.transform.position.x - platform.position.x;
+        Host.Run(2.1f);
+        Assert.Equal(75.5f, platform.position.x, 2);
+        Assert.Equal(75.5f + offset, Player.Instance.transform.position.x, 2);
+        Host.Run(0.5f);
+        Assert.Equal(75.5f, platform.position.x, 2);
         // The level's one-way platform holds the player from above; Crouch+Jump drops through it.
         Player.Instance.transform.position = new Vector3(6, 4, 0);
         Host.Run(1f);
