@@ -12,9 +12,9 @@
 //                (top y = 1.25), carries the player over Spikes2 (x 66..74, y 0..0.5, tag Spike)
 //   Tile1, Tile2 TilePopManager's two sets (1 s each): Tile1 (80.5, 1) and Tile2 (82, 2.5), 1 x 1, layer 6: the steps
 //                (tops y 1.5 and 3) up onto TileWall (x 82.5..83.5, y 0..4.5, layer 6), too high to jump from Tile1
-//   Goal         (Level2End, 1) from the base
-//   Camera zones: CameraZone (the base's) lines x -1..Level2Split-8 with the player detected left of Level2Split;
-//                CameraZone2 lines x Level2Split+8..Level2End+2, y 2..10, the player detected right of Level2Split
+//   Goal         (95, 1) from the base (Level2End)
+//   Camera zones split at x 59 (Level2Split): the base's CameraZone lines x -1..51, the player detected left of x 59;
+//                CameraZone2 lines x 67..97, y 2..10, the player detected right of x 59
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

@@ -12,7 +12,7 @@
 //   Checkpoint   (30, 0.9), trigger 1 x 2
 //   Spike        (36, 0.25), trigger 1 x 0.5, tag Spike
 //   Goal         (E, 1), trigger 1 x 2 → ResultScreen; E = 50 in Level1
-//   Main Camera  (0, 2, -10); CameraZone "CameraZone" at (E/2, 5): camera lines x -1..E+2 (Level2: to its split), y 2..10
+//   Main Camera  (0, 2, -10); CameraZone "CameraZone" at (E/2, 5): camera lines x -1..E+2, y 2..10 (Level2: to its split, see Level2Scene.cs)
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
