@@ -15,7 +15,6 @@
 //   Goal         (95, 1) from the base (Level2End)
 //   Camera zones split at x 59 (Level2Split): the base's CameraZone lines x -1..51, the player detected left of x 59;
 //                CameraZone2 lines x 67..97, y 2..10, the player detected right of x 59
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -88,13 +87,7 @@ public static partial class Scenes
         Box(Obj("TileWall", new Vector2(83, 2.25f), null, null, 6), 1, 4.5f);
 
         // The second checkpoint and its camera zone, the end's.
-        float L = Level2Split + 8, R = Level2End + 2, B = 2, T = 10;
-        GameObject zoneObj = Obj("CameraZone2", new Vector2((Level2Split + Level2End + 15) / 2, 5), null, null, 8);
-        Box(zoneObj, 1, 1, true);
-        CameraZone endZone = Add<CameraZone>(zoneObj, ("playerDetectRangeHalfExtents", new Vector2((Level2End + 15 - Level2Split) / 2, 20)),
-            ("lineStarts", new List<Vector2> { new Vector2(L, T), new Vector2(L, B), new Vector2(L, B), new Vector2(R, B) }),
-            ("lineEnds", new List<Vector2> { new Vector2(R, T), new Vector2(R, B), new Vector2(L, T), new Vector2(R, T) }),
-            ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
+        CameraZone endZone = Zone("CameraZone2", Level2Split + 8, Level2End + 2, Level2Split, Level2End + 15);
         GameObject checkpoint = Obj("Checkpoint2", new Vector2(60.5f, 0.9f));
         Add<Checkpoint>(checkpoint, ("lanternParticlesBurst", burst), ("lanternParticles", lantern), ("checkpointCamZone", endZone), ("checkpointNum", 1));
         checkpoint.AddComponent<Animator>();

@@ -30,6 +30,19 @@ public static partial class Scenes
         return prefab;
     }
 
+    // A camera zone: lines 0 top, 1 bottom, 2 left, 3 right (where the camera's centre may go), x left..right, y 2..10;
+    // the player is detected in it between x detectFrom and detectTo.
+    static CameraZone Zone(string name, float left, float right, float detectFrom, float detectTo)
+    {
+        const float B = 2, T = 10;
+        GameObject zoneObj = Obj(name, new Vector2((detectFrom + detectTo) / 2, 5), null, null, 8);
+        Box(zoneObj, 1, 1, true);
+        return Add<CameraZone>(zoneObj, ("playerDetectRangeHalfExtents", new Vector2((detectTo - detectFrom) / 2, 20)),
+            ("lineStarts", new List<Vector2> { new Vector2(left, T), new Vector2(left, B), new Vector2(left, B), new Vector2(right, B) }),
+            ("lineEnds", new List<Vector2> { new Vector2(right, T), new Vector2(right, B), new Vector2(left, T), new Vector2(right, T) }),
+            ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
+    }
+
     static void Level(int number)
     {
         Audio();
@@ -89,14 +102,8 @@ public static partial class Scenes
         goal.AddComponent<SpriteRenderer>();
         goal.AddComponent<ParticleSystem>();
 
-        // Camera rig: one zone; lines 0 top, 1 bottom, 2 left, 3 right (where the camera's centre may go).
-        float L = -1, R = number == 2 ? Level2Split - 8 : end + 2, B = 2, T = 10, S = number == 2 ? Level2Split : end + 15;   // S: the player detected left of it
-        GameObject zoneObj = Obj("CameraZone", new Vector2((S - 15) / 2, 5), null, null, 8);
-        Box(zoneObj, 1, 1, true);
-        CameraZone zone = Add<CameraZone>(zoneObj, ("playerDetectRangeHalfExtents", new Vector2((S + 15) / 2, 20)),
-            ("lineStarts", new List<Vector2> { new Vector2(L, T), new Vector2(L, B), new Vector2(L, B), new Vector2(R, B) }),
-            ("lineEnds", new List<Vector2> { new Vector2(R, T), new Vector2(R, B), new Vector2(L, T), new Vector2(R, T) }),
-            ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
+        // Camera rig: one zone (Level2's ends at its split).
+        CameraZone zone = number == 2 ? Zone("CameraZone", -1, Level2Split - 8, -15, Level2Split) : Zone("CameraZone", -1, end + 2, -15, end + 15);
         GameObject cam = MainCamera(new Vector3(0, 2, -10)).gameObject;
         Add<CameraBehavior2>(cam, ("subject", player.transform), ("xOffset", 2f), ("yUpperThreshold", 0.3f), ("yLowerThreshold", 0.2f),
             ("epsilon", 0.05f), ("xSmoothTime", 0.2f), ("ySmoothTime", 0.3f), ("xMaxSpeed", 30f), ("yMaxSpeed", 30f), ("minY", 0.5f));

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 14-22 on Level1: gems, death and checkpoints, camera, timer, goal, pause, tutorial prompts, input devices, cheats.
+// Jobs 14-22 on Level1 (Level2 for its checkpoints and zones): gems, death and checkpoints, camera, timer, goal, pause, tutorial prompts, input devices, cheats.
 public class LevelTests : GameTest
 {
     static Transform Body => Named("Player").transform;

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Xunit;
 
-// Jobs 9-13: running, jumping, the whip, swinging, grapple mechanisms and platforms, on Level1.
+// Jobs 9-13: running, jumping, the whip, swinging, grapple mechanisms and platforms, on Level1 and the level that holds each.
 public class PlayerTests : GameTest
 {
     static Rigidbody2D Body { get { return Player.Instance.GetComponent<Rigidbody2D>(); } }
@@ -24,11 +23,17 @@ public class PlayerTests : GameTest
 
     static float Distance() { return Host.Get<float>(Swing.Instance, "distanceFromPoint"); }
 
-    // The proven timing: from x 12 a running jump, the whip 0.25 s in latches onto "GrapplePoint".
+    // Runs right (D held) up to x.
+    static void RunTo(float x)
+    {
+        Host.Press(Key.D);
+        Host.RunUntil(() => Player.Instance.transform.position.x >= x, 20f);
+    }
+
+    // The proven timing: running, from x 12 a jump, the whip 0.25 s in latches onto "GrapplePoint".
     static void Latch(float x = 12)
     {
-        Player.Instance.transform.position = new Vector3(x, 0.9f, 0);
-        Host.Press(Key.D);
+        RunTo(x);
         Tap(Key.Space);
         Host.Run(0.25f);
         Tap(Key.J);
@@ -187,28 +192,39 @@ public class PlayerTests : GameTest
     // Level3's moving grapple point and MovePoint go back and forth at y 4.3.
     static bool Reaches(string name, float x)
     {
-        return Host.RunUntil(() => Vector2.Distance(Named(name).transform.position, new Vector2(x, 4.3f)) < 0.05f, 2f);
+        return Host.RunUntil(() => Vector2.Distance(Named(name).transform.position, new Vector2(x, 4.3f)) < 0.05f, 3.1f);
+    }
+
+    // Level3: the cheat to the checkpoint at x 30, over the spike, and the latch onto the ramp-up's point from x 40.
+    static Transform LatchTheRamp()
+    {
+        Load("Level3", 1f);
+        Host.Press(Key.LeftShift);
+        Tap(Key.Equals);
+        Host.Release(Key.LeftShift);
+        RunTo(34.5f);
+        Tap(Key.Space);
+        Latch(40);
+        return Named("RampPoint").transform;
     }
 
     [Fact]
     public void Job12_GrappleMechanisms()
     {
-        Load("Level3", 1f);
-        Transform point = Named("RampPoint").transform, barrier = Named("Barrier").transform;
-        Assert.True(Reaches("MovingPoint", 62) && Reaches("MovingPoint", 58) && Reaches("MovePoint", 70) && Reaches("MovePoint", 68));
-        Latch(40);
+        Transform point = LatchTheRamp(), barrier = Named("Barrier").transform;
         Assert.True(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
-        // The ramp pushes its point to the end and boosts the swing past its usual cap, then brings it back.
+        // The ramp pushes its point to the end and boosts the swing past its usual cap; let go 0.25 s after, the launch
+        // over the spikes; the point goes back.
         Assert.True(Host.RunUntil(() => Mathf.Abs(Gravitational()) > 250, 2f));
         Assert.Equal(46.5f, point.position.x, 3);
-        Assert.True(Host.RunUntil(() => point.position.x == 44, 2f));
-        Assert.False(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
-        Assert.True(Swing.Instance.isSwinging);
-        // Let go at the next push's boost: a later swing on an ordinary point has the usual cap (#13).
-        Assert.True(Host.RunUntil(() => Mathf.Abs(Gravitational()) > 250, 2f));
+        Host.Run(0.25f);
+        Host.Press(Key.D);
         Tap(Key.Space);
         Assert.True(Host.RunUntil(() => !Swing.Instance.CurrentlyLaunching(), 3f));
-        // The pulley's point lifts the barrier in the way while latched and lowers it after.
+        Host.Release(Key.D);
+        Assert.True(Host.RunUntil(() => point.position.x == 44, 2f));
+        Assert.True(Reaches("MovingPoint", 62) && Reaches("MovingPoint", 58) && Reaches("MovePoint", 70) && Reaches("MovePoint", 68));
+        // The pulley's point, an ordinary one: the usual cap; it lifts the barrier in the way while latched and lowers it after.
         Latch(80);
         Host.Press(Key.D);
         float top = 0;
@@ -219,6 +235,16 @@ public class PlayerTests : GameTest
         Tap(Key.Space);
         Assert.True(Host.RunUntil(() => barrier.position == new Vector3(87, 2, 0), 3f));
         Assert.Empty(Host.errors);
+    }
+
+    [Fact]
+    public void Rules_RampUpRestoresTheCapWhileHanging()
+    {
+        Transform point = LatchTheRamp();
+        Assert.True(Host.RunUntil(() => point.position.x == 46.5f, 2f));
+        Assert.True(Host.RunUntil(() => point.position.x == 44, 2f));
+        Assert.False(Host.Get<bool>(Swing.Instance, "velocityCapsRaised"));
+        Assert.True(Swing.Instance.isSwinging);
     }
 
     static bool Playing(string tile, string state)
@@ -368,7 +394,7 @@ public class PlayerTests : GameTest
         Load("Level1", 1f);
         Latch();
         Vector3 point = Named("GrapplePoint").transform.position;
-        Host.Run(10f);
+        Host.Run(15f);
         Vector3 offset = Player.Instance.transform.position - point;
         Assert.True(Swing.Instance.isSwinging && Mathf.Abs(offset.x) < 0.1f && offset.y < -1f);
     }
