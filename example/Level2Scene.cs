@@ -37,9 +37,7 @@ public static partial class Scenes
         }
 
         // The switching grapple point, its two levers and the hint particles at the first.
-        GameObject point = Obj("SwitchPoint", new Vector2(52, 8));
-        Box(point, 1, 1, true);
-        Add<GrapplePoint>(point, ("radius", 3f), ("minDistance", 1f), ("cameraVerticalOffset", -2f), ("latchParticles", latch));
+        GameObject point = Grapple("SwitchPoint", new Vector2(52, 8), latch);
         GameObject switching = Obj("SwitchingGrapple", new Vector2(52, 6.15f));
         SwitchingGrapple grapple = Add<SwitchingGrapple>(switching, ("grapplePoint", point.transform),
             ("point1", Obj("SP1", new Vector2(0, 1.85f), switching.transform).transform), ("point2", Obj("SP2", new Vector2(0, -1.85f), switching.transform).transform),
@@ -88,10 +86,7 @@ public static partial class Scenes
 
         // The second checkpoint and its camera zone, the end's.
         CameraZone endZone = Zone("CameraZone2", Level2Split + 8, Level2End + 2, Level2Split, Level2End + 15);
-        GameObject checkpoint = Obj("Checkpoint2", new Vector2(60.5f, 0.9f));
-        Add<Checkpoint>(checkpoint, ("lanternParticlesBurst", burst), ("lanternParticles", lantern), ("checkpointCamZone", endZone), ("checkpointNum", 1));
-        checkpoint.AddComponent<Animator>();
-        Box(checkpoint, 1, 2, true);
+        CheckpointAt("Checkpoint2", new Vector2(60.5f, 0.9f), 1, endZone, burst, lantern);
         return endZone;
     }
 }

@@ -19,9 +19,7 @@ public static partial class Scenes
     // A grapple point of Level3's part (named so the tests find it), with the "Image" child that RampUp and Shift shake.
     static GameObject Level3Grapple(string name, Vector2 position, GameObject latch)
     {
-        GameObject go = Obj(name, position);
-        Box(go, 1, 1, true);
-        Add<GrapplePoint>(go, ("radius", 3f), ("minDistance", 1f), ("cameraVerticalOffset", -2f), ("latchParticles", latch));
+        GameObject go = Grapple(name, position, latch);
         Obj("Image", Vector2.zero, go.transform).AddComponent<SpriteRenderer>();
         return go;
     }

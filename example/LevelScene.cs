@@ -43,6 +43,24 @@ public static partial class Scenes
             ("orientations", new List<CameraBounds.Orientation> { CameraBounds.Orientation.Up, CameraBounds.Orientation.Down, CameraBounds.Orientation.Left, CameraBounds.Orientation.Right }));
     }
 
+    // A grapple point: a 1 x 1 trigger, radius 3, min 1, the camera 2 below it while swinging.
+    static GameObject Grapple(string name, Vector2 position, GameObject latch)
+    {
+        GameObject go = Obj(name, position);
+        Box(go, 1, 1, true);
+        Add<GrapplePoint>(go, ("radius", 3f), ("minDistance", 1f), ("cameraVerticalOffset", -2f), ("latchParticles", latch));
+        return go;
+    }
+
+    // A checkpoint: a 1 x 2 trigger with its lantern, lit by its animator, and the camera zone a respawn there goes to.
+    static void CheckpointAt(string name, Vector2 position, int number, CameraZone zone, GameObject burst, GameObject lantern)
+    {
+        GameObject checkpoint = Obj(name, position);
+        Add<Checkpoint>(checkpoint, ("lanternParticlesBurst", burst), ("lanternParticles", lantern), ("checkpointCamZone", zone), ("checkpointNum", number));
+        checkpoint.AddComponent<Animator>();
+        Box(checkpoint, 1, 2, true);
+    }
+
     static void Level(int number)
     {
         Audio();
@@ -85,9 +103,7 @@ public static partial class Scenes
         Add<LineRender>(rope, ("lr", rope.AddComponent<LineRenderer>()), ("verticalOffset", 0.5f));
 
         // Things along the run.
-        GameObject grapple = Obj("GrapplePoint", new Vector2(16, 4.3f));
-        Box(grapple, 1, 1, true);
-        Add<GrapplePoint>(grapple, ("radius", 3f), ("minDistance", 1f), ("cameraVerticalOffset", -2f), ("latchParticles", latch));
+        GameObject grapple = Grapple("GrapplePoint", new Vector2(16, 4.3f), latch);
         GameObject gem = Obj("Gem", new Vector2(25, 1.9f));
         Add<Collectible>(gem, ("gemParticles", gemParts), ("delayBeforeCollection", 0.2f), ("minSpeed", 2f), ("maxSpeed", 12f),
             ("smoothTime", 0.1f), ("offsetFromPlayer", 1f), ("tweenScaleX", Curve(1, 1.4f, 0)), ("tweenScaleY", Curve(1, 0.6f, 0)),
@@ -113,10 +129,7 @@ public static partial class Scenes
         background.AddComponent<SpriteRenderer>();
         Add<Parallax>(Obj("Parallax", Vector2.zero), ("backgrounds", new[] { background }), ("parallaxFactors", new[] { new Vector2(0.5f, 0.2f) }));
 
-        GameObject checkpoint = Obj("Checkpoint", new Vector2(30, 0.9f));
-        Add<Checkpoint>(checkpoint, ("lanternParticlesBurst", burst), ("lanternParticles", lantern), ("checkpointCamZone", zone), ("checkpointNum", 0));
-        checkpoint.AddComponent<Animator>();
-        Box(checkpoint, 1, 2, true);
+        CheckpointAt("Checkpoint", new Vector2(30, 0.9f), 0, zone, burst, lantern);
         // Each level's own part past the base run (its checkpoints before Cheats, which gathers them as it starts).
         if (number == 1) Tutorial(player.transform, grapple.GetComponent<GrapplePoint>(), drop);
         CameraZone endZone = number == 2 ? Level2Part(zone, latch, burst, lantern) : number == 3 ? Level3Part(zone, latch, burst, lantern) : zone;

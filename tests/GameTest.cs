@@ -48,6 +48,26 @@ public abstract class GameTest
         Host.Step();
     }
 
+    // The cheats: Shift held over each key (= the next checkpoint, - the previous).
+    protected static void Cheat(params Key[] keys)
+    {
+        Host.Press(Key.LeftShift);
+        foreach (Key key in keys) Tap(key);
+        Host.Release(Key.LeftShift);
+    }
+
+    // Level2: the cheat to the checkpoint at x 30, then over the spike up to the Block in the way.
+    protected static void ToLevel2Block()
+    {
+        Load("Level2", 1f);
+        Cheat(Key.Equals);
+        Host.Press(Key.D);
+        Host.Run(0.6f);
+        Tap(Key.Space);
+        Host.Run(1.4f);
+        Host.Release(Key.D);
+    }
+
     protected static void Hold(Key key, float seconds)
     {
         Host.Press(key);

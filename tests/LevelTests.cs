@@ -53,22 +53,12 @@ public class LevelTests : GameTest
     [Fact]
     public void Job15_DeathRespawnsAtTheLitCheckpoint()
     {
-        Load("Level2", 1f);
-        Host.Press(Key.LeftShift);
-        Tap(Key.Equals);   // to the checkpoint at x 30, then over the spike up to Level2's Block: the whip breaks it
-        Host.Release(Key.LeftShift);
-        Host.Press(Key.D);
-        Host.Run(0.6f);
-        Tap(Key.Space);
-        Host.Run(1.4f);
-        Host.Release(Key.D);
-        Tap(Key.J);
+        ToLevel2Block();
+        Tap(Key.J);   // the whip breaks it
         Host.Run(0.4f);
         GameObject block = Named("Block");
         Assert.False(block.GetComponent<BoxCollider2D>().enabled);
-        Host.Press(Key.LeftShift);
-        Tap(Key.Equals);   // on to the second checkpoint, in the end's zone
-        Host.Release(Key.LeftShift);
+        Cheat(Key.Equals);   // on to the second checkpoint, in the end's zone
         Checkpoint checkpoint = Named("Checkpoint2").GetComponent<Checkpoint>();
         Host.Press(Key.A);
         Assert.True(Host.RunUntil(() => StoredValues.deaths == 1, 2f));   // back left into the spikes under the swing, in the first zone
@@ -391,10 +381,7 @@ public class LevelTests : GameTest
     {
         Load("Level2", 1f);
         CameraZone next = Named("CameraZone2").GetComponent<CameraZone>();
-        Host.Press(Key.LeftShift);
-        Tap(Key.Equals);
-        Tap(Key.Equals);   // to Level2's second checkpoint (x 60.5), just inside its second zone (from x 59)
-        Host.Release(Key.LeftShift);
+        Cheat(Key.Equals, Key.Equals);   // to Level2's second checkpoint (x 60.5), just inside its second zone (from x 59)
         Hold(Key.A, 0.4f);   // back into the first zone
         Host.Run(1f);
         Assert.NotSame(next, CameraBounds.Instance.currCamZone);
@@ -413,13 +400,10 @@ public class LevelTests : GameTest
         Load("Level2", 0.5f);
         Checkpoint first = Named("Checkpoint").GetComponent<Checkpoint>(), second = Named("Checkpoint2").GetComponent<Checkpoint>();
         Assert.Null(Checkpoint.FindCurrentCheckpoint());
-        Host.Press(Key.LeftShift);
-        Tap(Key.Equals);
-        Tap(Key.Equals);   // to Level2's second checkpoint
+        Cheat(Key.Equals, Key.Equals);   // to Level2's second checkpoint
         Host.Run(0.1f);
         Assert.Same(second, Checkpoint.FindCurrentCheckpoint());
-        Tap(Key.Minus);   // back to the first
-        Host.Release(Key.LeftShift);
+        Cheat(Key.Minus);   // back to the first
         Host.Run(0.1f);
         Assert.Same(first, Checkpoint.FindCurrentCheckpoint());
         Assert.False(second.currentCheckpoint || second.GetComponent<Animator>().GetBool("ToggleLight"));

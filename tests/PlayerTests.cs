@@ -84,15 +84,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job10_WhipAndWhatItHits()
     {
-        Load("Level2", 1f);
-        Host.Press(Key.LeftShift);
-        Tap(Key.Equals);   // to the checkpoint at x 30, then over the spike up to Level2's Block in the way
-        Host.Release(Key.LeftShift);
-        Host.Press(Key.D);
-        Host.Run(0.6f);
-        Tap(Key.Space);
-        Host.Run(1.4f);
-        Host.Release(Key.D);
+        ToLevel2Block();
         Tap(Key.J);
         Assert.True(Whip.Instance.IsWhipOut() && PlayerArt.Instance.GetAnimator().GetBool("Whipping"));
         Assert.True(PlayerArt.Instance.GetWhipAnimator().GetCurrentAnimatorStateInfo(0).IsName("Whip"));
@@ -199,9 +191,7 @@ public class PlayerTests : GameTest
     static Transform LatchTheRamp()
     {
         Load("Level3", 1f);
-        Host.Press(Key.LeftShift);
-        Tap(Key.Equals);
-        Host.Release(Key.LeftShift);
+        Cheat(Key.Equals);
         RunTo(34.5f);
         Tap(Key.Space);
         Latch(40);
@@ -267,10 +257,7 @@ public class PlayerTests : GameTest
         Host.Call(tile, "ToggleCollider", 1);
         Assert.Equal(Vector2.one, tile.GetComponent<BoxCollider2D>().size);
         // From the second checkpoint onto Level2's moving platform, back at its start (x 64): it pauses, then carries the player.
-        Host.Press(Key.LeftShift);
-        Tap(Key.Equals);
-        Tap(Key.Equals);
-        Host.Release(Key.LeftShift);
+        Cheat(Key.Equals, Key.Equals);
         Transform platform = Named("Platform").transform;
         Assert.True(Host.RunUntil(() => platform.position.x == 64, 6f));
         Host.Press(Key.D);
