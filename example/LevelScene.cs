@@ -4,7 +4,9 @@
 //   Ground       box x -10..E+10, y -2..0 (top y = 0), layer 6, tag SafeGround
 //   Wall         box x -10..-9, y 0..10, layer 6
 //   Player       starts at (0, 0.9), facing right; runs 6/s, jumps 2.3 high (centre peaks at 3.2, 0.8 s in the air)
-//   OneWay       centre (6, 1.5), 4 x 1: x 4..8, top y = 2.0, layer 6, tag OneWay
+//   OneWay       box centre (6, 1.5), 4 x 1: x 4..8, top y = 2.0, layer 6, tag OneWay; its transform at (6, 1.899), the box
+//                offset (0, -0.399): OneWayPlatform turns it solid once the player's centre is 1 above the transform,
+//                its feet (0.9 below) 0.001 under the top: just as they reach it, and still for a player standing on it
 //   GrapplePoint (16, 4.3), trigger 1 x 1; radius 3, min 1: out of reach from the floor (the whip box is x +0..+3,
 //                y +0..+1 from the player's centre); J 0.2-0.45 s into a running jump from x ~ 12 latches
 //   Ledge        box x 21..26, y 0..1 (top y = 1), layer 6, NOT SafeGround
@@ -72,8 +74,8 @@ public static partial class Scenes
         Box(Obj("Ground", new Vector2(end / 2, -1), null, "SafeGround", 6), end + 20, 2);
         Box(Obj("Wall", new Vector2(-9.5f, 5), null, null, 6), 1, 10);
         Box(Obj("Ledge", new Vector2(23.5f, 0.5f), null, null, 6), 5, 1);
-        GameObject oneWay = Obj("OneWay", new Vector2(6, 1.5f), null, "OneWay", 6);
-        Box(oneWay, 4, 1);
+        GameObject oneWay = Obj("OneWay", new Vector2(6, 1.899f), null, "OneWay", 6);
+        Box(oneWay, 4, 1).offset = new Vector2(0, -0.399f);
         Add<SpriteRenderer>(oneWay, ("size", new Vector2(4, 1)));
         oneWay.AddComponent<OneWayPlatform>();
         TriggerTutorialDrop drop = number == 1 ? DropArea() : null;

@@ -283,6 +283,17 @@ public class PlayerTests : GameTest
         Host.Release(Key.S);
         Host.Run(0.6f);
         Assert.Equal(0.9f, Player.Instance.transform.position.y, 1);
+        // A standing jump from under it rises through it with no landing (Space mid-rise does nothing), then lands on top.
+        Host.Run(0.5f);
+        Tap(Key.Space);
+        while (Body.velocity.y > 0)
+        {
+            Assert.False(PlayerArt.Instance.GetAnimator().GetBool("Grounded"));
+            Tap(Key.Space);
+        }
+        Assert.InRange(Player.Instance.transform.position.y, 2.9f, 3.3f);
+        Assert.True(Host.RunUntil(() => Named("Sound_PlayerLand") != null, 1f));
+        Assert.Equal(2.9f, Player.Instance.transform.position.y, 2);
         Assert.Empty(Host.errors);
     }
 
