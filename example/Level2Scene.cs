@@ -6,6 +6,8 @@
 //   SwitchPoint  GrapplePoint (trigger 1 x 1; radius 3, min 1), moved by the SwitchingGrapple from SP1 (52, 8), out of
 //                reach, to SP2 (52, 4.3): J 0.25 s into a running jump from x ~48 latches, as at the base run's point
 //   Spikes1      x 50..56, y 0..0.5, tag Spike: too wide to jump, the route swings over it
+//   Gem2         (52, 2) at the swing's lowest point under SP2, where the swinging player's centre passes: letting go
+//                before x ~53 drops onto Spikes1 with it, letting go later (D held) lands past the pit and collects it
 //   Lever2       (57.5, 1.4), Switch: moves the SwitchingGrapple too (from the pit's far side)
 //   Checkpoint2  (60.5, 0.9), trigger 1 x 2, checkpointNum 1, pointing right (the way on); camera zone CameraZone2
 //   Platform     3 x 0.5, layer 6, moved by MovingPlatform between MP1 (64, 1) and MP2 (75.5, 1) in 2 s, 1 s at each end
@@ -23,7 +25,7 @@ public static partial class Scenes
     const float Level2End = 95, Level2Split = 59;
 
     // Returns the end's camera zone (Cheats' zone2).
-    static CameraZone Level2Part(CameraZone zone, GameObject latch, GameObject burst, GameObject lantern)
+    static CameraZone Level2Part(CameraZone zone, GameObject latch, GameObject burst, GameObject lantern, GameObject gemParts)
     {
         GameObject breakParts = Particles("BreakParticles"), leverParts = Particles("LeverParticles");
 
@@ -54,7 +56,8 @@ public static partial class Scenes
         Box(hint, 0.6f, 0.6f, true);
         Add<HintParticles>(hint, ("particles", Obj("HintSystem", Vector2.zero, hint.transform).AddComponent<ParticleSystem>()));
 
-        // Spikes under the swing and under the moving platform.
+        // The gem on the swing, the spikes under it and under the moving platform.
+        Gem("Gem2", new Vector2(52, 2), gemParts);
         Box(Obj("Spikes1", new Vector2(53, 0.25f), null, "Spike"), 6, 0.5f, true);
         Box(Obj("Spikes2", new Vector2(70, 0.25f), null, "Spike"), 8, 0.5f, true);
 

@@ -63,6 +63,18 @@ public static partial class Scenes
         Box(checkpoint, 1, 2, true);
     }
 
+    // A gem: a 0.6 x 0.6 trigger, bobbing 0.2, collected 0.2 s after the player stands on SafeGround.
+    static void Gem(string name, Vector2 position, GameObject gemParts)
+    {
+        GameObject gem = Obj(name, position);
+        Add<Collectible>(gem, ("gemParticles", gemParts), ("delayBeforeCollection", 0.2f), ("minSpeed", 2f), ("maxSpeed", 12f),
+            ("smoothTime", 0.1f), ("offsetFromPlayer", 1f), ("tweenScaleX", Curve(1, 1.4f, 0)), ("tweenScaleY", Curve(1, 0.6f, 0)),
+            ("tweenTime", 0.3f), ("standardMat", new Material("Standard")), ("whiteMat", new Material("White")));
+        Box(gem, 0.6f, 0.6f, true);
+        gem.AddComponent<SpriteRenderer>();
+        Add<Bob>(gem, ("verticalOffset", 0.2f), ("TimeToReachOtherPoint", 1f));
+    }
+
     static void Level(int number)
     {
         Audio();
@@ -106,13 +118,7 @@ public static partial class Scenes
 
         // Things along the run.
         GameObject grapple = Grapple("GrapplePoint", new Vector2(16, 4.3f), latch);
-        GameObject gem = Obj("Gem", new Vector2(25, 1.9f));
-        Add<Collectible>(gem, ("gemParticles", gemParts), ("delayBeforeCollection", 0.2f), ("minSpeed", 2f), ("maxSpeed", 12f),
-            ("smoothTime", 0.1f), ("offsetFromPlayer", 1f), ("tweenScaleX", Curve(1, 1.4f, 0)), ("tweenScaleY", Curve(1, 0.6f, 0)),
-            ("tweenTime", 0.3f), ("standardMat", new Material("Standard")), ("whiteMat", new Material("White")));
-        Box(gem, 0.6f, 0.6f, true);
-        gem.AddComponent<SpriteRenderer>();
-        Add<Bob>(gem, ("verticalOffset", 0.2f), ("TimeToReachOtherPoint", 1f));
+        Gem("Gem", new Vector2(25, 1.9f), gemParts);
         Box(Obj("Spike", new Vector2(36, 0.25f), null, "Spike"), 1, 0.5f, true);
         GameObject goal = Obj("Goal", new Vector2(end, 1));
         Add<Goal>(goal, ("fadeDelay", 0.5f), ("sceneName", "ResultScreen"));
@@ -134,7 +140,7 @@ public static partial class Scenes
         CheckpointAt("Checkpoint", new Vector2(30, 0.9f), 0, zone, burst, lantern);
         // Each level's own part past the base run (its checkpoints before Cheats, which gathers them as it starts).
         if (number == 1) Tutorial(player.transform, grapple.GetComponent<GrapplePoint>(), drop);
-        CameraZone endZone = number == 2 ? Level2Part(zone, latch, burst, lantern) : number == 3 ? Level3Part(zone, latch, burst, lantern) : zone;
+        CameraZone endZone = number == 2 ? Level2Part(zone, latch, burst, lantern, gemParts) : number == 3 ? Level3Part(zone, latch, burst, lantern) : zone;
         Add<Cheats>(Obj("Cheats", Vector2.zero), ("startingPosition", new Vector3(0, 0.9f, 0)), ("endingPosition", new Vector3(end - 2, 0.9f, 0)),
             ("zone1", zone), ("zone2", endZone));
 

@@ -56,11 +56,14 @@ public abstract class GameTest
         Host.Release(Key.LeftShift);
     }
 
-    // Level2: the cheat to the checkpoint at x 30, then over the spike up to the Block in the way.
-    protected static void ToLevel2Block()
+    // Level2: the cheat to the checkpoint at x 30 (or a respawn there), then over the spike up to the Block in the way.
+    protected static void ToLevel2Block(bool respawned = false)
     {
-        Load("Level2", 1f);
-        Cheat(Key.Equals);
+        if (!respawned)
+        {
+            Load("Level2", 1f);
+            Cheat(Key.Equals);
+        }
         Host.Press(Key.D);
         Host.Run(0.6f);
         Tap(Key.Space);

@@ -413,26 +413,49 @@ public class LevelTests : GameTest
         Assert.Equal((1, new Vector3(30, 0.9f, 0)), (StoredValues.deaths, Body.position));
     }
 
+    // Level2's swing over Spikes1: the Block and the Lever whipped, a running jump from x 48 latches SwitchPoint and,
+    // D held, the player lets go at x.
+    static void SwingOverSpikes1(float letGoX, bool respawned = false)
+    {
+        ToLevel2Block(respawned);
+        Tap(Key.J);
+        Host.Run(0.5f);
+        Hold(Key.D, 0.35f);
+        Tap(Key.J);
+        Host.Run(0.6f);
+        Host.Press(Key.D);
+        Host.RunUntil(() => Body.position.x >= 48, 5f);
+        Tap(Key.Space);
+        Host.Run(0.25f);
+        Tap(Key.J);
+        Host.RunUntil(() => Body.position.x >= letGoX, 2f);
+        Tap(Key.Space);
+    }
+
     [Fact]
     public void Gem_ReturnsOnDeathUnlessCollected()
     {
-        Load("Level1", 1f);
-        Transform gem = Named("Gem").transform;
-        Body.position = new Vector3(24.5f, 1.9f, 0);   // on the Ledge, at the gem
-        Host.Run(0.5f);
-        Body.position = new Vector3(36, 0.9f, 0);   // onto the spike, the gem following
-        Host.Run(2.5f);
-        Assert.Equal((1, 0), (StoredValues.deaths, StoredValues.gems));
-        Assert.True(gem.GetComponent<Collider2D>().enabled);
-        Assert.Equal(25f, gem.position.x, 0.01f);
-        Body.position = new Vector3(24.5f, 1.9f, 0);
-        Host.Run(0.5f);
-        Body.position = new Vector3(28, 0.9f, 0);   // onto SafeGround: collected
-        Host.Run(1f);
-        Body.position = new Vector3(36, 0.9f, 0);
-        Host.Run(2.5f);
-        Assert.Equal((2, 1), (StoredValues.deaths, StoredValues.gems));
-        Assert.Null(Named("Gem"));
+        // Level2's gem, taken on the swing: letting go too early drops the player onto Spikes1 with it following.
+        SwingOverSpikes1(52.5f);
+        Transform gem = Named("Gem2").transform;
+        Assert.False(gem.GetComponent<Collider2D>().enabled);
+        Assert.True(Host.RunUntil(() => StoredValues.deaths == 1, 2f));
+        Host.Release(Key.D);
+        Host.Run(2f);
+        Assert.Equal((0, 2), (StoredValues.gems, StoredValues.levelGems));
+        Assert.True(gem.GetComponent<Collider2D>().enabled);   // back in its place, bobbing, takeable again
+        Assert.Equal(52f, gem.position.x, 0.01f);
+        float y = gem.position.y;
+        Host.Run(0.3f);
+        Assert.NotEqual(y, gem.position.y);
+        // Taken again and carried past the pit onto SafeGround: collected, and a later death does not bring it back.
+        SwingOverSpikes1(53.5f, true);
+        Assert.True(Host.RunUntil(() => StoredValues.gems == 1, 2f));
+        Assert.True(Body.position.x > 56);
+        Assert.True(Host.RunUntil(() => StoredValues.deaths == 2, 3f));   // D still held: on into Spikes2
+        Host.Release(Key.D);
+        Host.Run(2f);
+        Assert.Null(Named("Gem2"));
         Assert.Empty(Host.errors);
     }
 }
