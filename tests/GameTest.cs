@@ -56,6 +56,24 @@ public abstract class GameTest
         Host.Release(Key.LeftShift);
     }
 
+    // Runs right (D held) up to x.
+    protected static void RunTo(float x)
+    {
+        Host.Press(Key.D);
+        Host.RunUntil(() => Player.Instance.transform.position.x >= x, 20f);
+    }
+
+    // The proven timing: running, from x 12 a jump, the whip 0.25 s in latches onto "GrapplePoint".
+    protected static void Latch(float x = 12)
+    {
+        RunTo(x);
+        Tap(Key.Space);
+        Host.Run(0.25f);
+        Tap(Key.J);
+        Host.Release(Key.D);
+        Host.RunUntil(() => Swing.Instance.isSwinging, 0.3f);
+    }
+
     // Level2: the cheat to the checkpoint at x 30 (or a respawn there), then over the spike up to the Block in the way.
     protected static void ToLevel2Block(bool respawned = false)
     {

@@ -423,11 +423,8 @@ public class LevelTests : GameTest
         Hold(Key.D, 0.35f);
         Tap(Key.J);
         Host.Run(0.6f);
+        Latch(48);
         Host.Press(Key.D);
-        Host.RunUntil(() => Body.position.x >= 48, 5f);
-        Tap(Key.Space);
-        Host.Run(0.25f);
-        Tap(Key.J);
         Host.RunUntil(() => Body.position.x >= letGoX, 2f);
         Tap(Key.Space);
     }

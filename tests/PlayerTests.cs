@@ -23,24 +23,6 @@ public class PlayerTests : GameTest
 
     static float Distance() { return Host.Get<float>(Swing.Instance, "distanceFromPoint"); }
 
-    // Runs right (D held) up to x.
-    static void RunTo(float x)
-    {
-        Host.Press(Key.D);
-        Host.RunUntil(() => Player.Instance.transform.position.x >= x, 20f);
-    }
-
-    // The proven timing: running, from x 12 a jump, the whip 0.25 s in latches onto "GrapplePoint".
-    static void Latch(float x = 12)
-    {
-        RunTo(x);
-        Tap(Key.Space);
-        Host.Run(0.25f);
-        Tap(Key.J);
-        Host.Release(Key.D);
-        Host.RunUntil(() => Swing.Instance.isSwinging, 0.3f);
-    }
-
     static GrapplePoint AddGrapplePoint(string name, float x, float y)
     {
         GameObject go = Obj(name, x, y);
