@@ -51,7 +51,7 @@ public static partial class Scenes
         Add<PlayerHuskAnimationEvents>(ajnin, ("audioDropoffAmount", 1.25f));
         SpriteRenderer sprite = ajnin.AddComponent<SpriteRenderer>();
         sprite.sprite = Blank("Ajnin");
-        With(script, ("playerAnim", ajnin.AddComponent<Animator>()), ("playerSprite", sprite), ("playerRb", ajnin.AddComponent<Rigidbody2D>()));
+        With(script, ("playerAnim", ajnin.AddComponent<Animator>()), ("playerSprite", sprite), ("playerRb", Add<Rigidbody2D>(ajnin, ("isKinematic", true))));
     }
 
     // A menu panel as MainMenu finds it: name/Panel/Buttons/Button_Back. Starts hidden.

@@ -40,7 +40,10 @@ public class Bob : MonoBehaviour
         if (enable)
         {
             if (corr == null)
-                corr = StartCoroutine(Move(new Vector2(transform.position.x, transform.position.y - verticalOffset), new Vector2(transform.position.x, transform.position.y + verticalOffset)));
+            {
+                timer = 0;
+                corr = StartCoroutine(Move(pos1, pos2));
+            }
         }
         else
         {

@@ -10,6 +10,7 @@ public class CameraShake : MonoBehaviour
     [SerializeField] private float maxDuration;
 
     Vector3 originalPosition;
+    Coroutine shakeCorr;
 
     private void Awake()
     {
@@ -31,7 +32,13 @@ public class CameraShake : MonoBehaviour
 
     public void Shake()
     {
-        StartCoroutine(CamShake());
+        if (shakeCorr != null)
+        {
+            StopCoroutine(shakeCorr);
+            transform.position = originalPosition;
+        }
+
+        shakeCorr = StartCoroutine(CamShake());
     }
 
     public void ResetCamera()
@@ -57,5 +64,6 @@ public class CameraShake : MonoBehaviour
         }
 
         transform.position = originalPosition;
+        shakeCorr = null;
     }
 }

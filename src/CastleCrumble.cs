@@ -55,7 +55,7 @@ public class CastleCrumble : MonoBehaviour
             yield return null;
         }
 
-        rt.anchoredPosition = new Vector2(0, finalyPos);
+        rt.anchoredPosition = new Vector2(originalPosition.x, finalyPos);
         yield return new WaitForSeconds(gradientSlideDelay);
         StartCoroutine(EnableCredits());
         timer = 0;

@@ -60,7 +60,7 @@ public class Cheats : MonoBehaviour
         }
 
 
-        if(UnityEngine.InputSystem.Keyboard.current.leftShiftKey.isPressed || UnityEngine.InputSystem.Keyboard.current.rightShiftKey.isPressed)
+        if(UnityEngine.InputSystem.Keyboard.current != null && (UnityEngine.InputSystem.Keyboard.current.leftShiftKey.isPressed || UnityEngine.InputSystem.Keyboard.current.rightShiftKey.isPressed))
         {
             if (UnityEngine.InputSystem.Keyboard.current.equalsKey.wasPressedThisFrame)
             {

@@ -20,6 +20,8 @@ public class GemCounter : MonoBehaviour
     [SerializeField] Vector2 origin;
     [SerializeField] Vector2 endingPosition;
     Vector3 scaleVec;
+    Vector2 originalScale;
+    float originalFontSize;
     Coroutine slideCorr;
 
     private void OnEnable()
@@ -49,6 +51,8 @@ public class GemCounter : MonoBehaviour
         rt = GetComponent<RectTransform>();
         rt.anchoredPosition = origin;
         scaleVec = new Vector3(1,1,0);
+        originalScale = gemIcon.rectTransform.localScale;
+        originalFontSize = text.fontSize;
     }
 
     void IncreaseCounter(int amount)
@@ -76,8 +80,6 @@ public class GemCounter : MonoBehaviour
         yield return new WaitForSecondsRealtime(delayAfterSlideIn);
         GetComponent<Animator>().SetTrigger("Gem");
         text.text = "x" + gemCount.ToString();
-        Vector2 originalScale = gemIcon.rectTransform.localScale;
-        float originalFontSize = text.fontSize;
         timer = 0f;
 
         while (timer < tweenTime)

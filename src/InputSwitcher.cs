@@ -52,14 +52,16 @@ public class InputSwitcher : MonoBehaviour
     {
         switch (change)
         {
-            case InputDeviceChange.Added:
+            case InputDeviceChange.Added when device is Gamepad:
                 Player.Instance.pc.bindingMask = InputBinding.MaskByGroup("Controller");
                 ctlSlash.anchoredPosition = ctlKeyboard.anchoredPosition;
+                if (corrCtls != null) StopCoroutine(corrCtls);
                 corrCtls = StartCoroutine(ControlsUIPopUp());
                 break;
-            case InputDeviceChange.Removed:
+            case InputDeviceChange.Removed when device is Gamepad && Gamepad.current == null:
                 Player.Instance.pc.bindingMask = InputBinding.MaskByGroup("Keyboard");
                 ctlSlash.anchoredPosition = ctlController.anchoredPosition;
+                if (corrCtls != null) StopCoroutine(corrCtls);
                 corrCtls = StartCoroutine(ControlsUIPopUp());
                 break;
             default:

@@ -91,7 +91,7 @@ public class MainMenuIntro : MonoBehaviour
     {
         if (corr_uiFade != null)
         {
-            if (Keyboard.current.anyKey.wasPressedThisFrame || GamepadAnyButton())
+            if ((Keyboard.current != null && Keyboard.current.anyKey.wasPressedThisFrame) || GamepadAnyButton())
             {
                 //Stop all coroutines...
                 StopCoroutine(corr_uiFade);

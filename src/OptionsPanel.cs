@@ -279,7 +279,8 @@ public class OptionsPanel : MonoBehaviour
         AudioManager.Instance.mixer.SetFloat("SFX_Looping", Mathf.Log10(fill) * 20);
 
         //Fullscreen...
-        fullScreenCheckbox.GetComponent<Animator>().Play("Normal");
+        fullScreenCheckbox.SetIsChecked(StoredValues.currentOptions.fullscreen);
+        fullScreenCheckbox.GetComponent<Animator>().Play(StoredValues.currentOptions.fullscreen ? "Normal" : "NormalUnchecked");
         Screen.fullScreen = StoredValues.currentOptions.fullscreen;
 
         //Resolution...

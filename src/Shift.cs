@@ -167,6 +167,7 @@ public class Shift : MonoBehaviour
         }
 
         grapplePoint.position = startingPoint.position;
+        velocity = 0;
         movingSound.Stop();
         movingSound.pitch = 1;
     }

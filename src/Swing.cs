@@ -86,6 +86,8 @@ public class Swing : MonoBehaviour
                 float y = currentGrapplePoint.transform.position.y + Mathf.Sin(-1.57079633f) * distanceFromPoint;
                 Player.Instance.transform.position = new Vector2(x, y);
             }
+
+            previousAngularVel = (0.017453292f * theta - 0.017453292f * previousTheta) / Time.deltaTime;
         }
         else if (launching && Player.Instance.Grounded())
         {

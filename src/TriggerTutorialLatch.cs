@@ -49,6 +49,8 @@ public class TriggerTutorialLatch : MonoBehaviour
                 StopCoroutine(spawnCorr);
             }
 
+            prompt0.TogglePrompt(false);
+            prompt1.TogglePrompt(false);
             triggered = true;
             GetComponent<BoxCollider2D>().enabled = false;
         }

@@ -46,7 +46,7 @@ public class TutorialPrompt : MonoBehaviour
     {
         transform.position = new Vector2(target.position.x + targetOffset.x, target.position.y + targetOffset.y);
 
-        if (Keyboard.current.anyKey.wasPressedThisFrame)
+        if (Keyboard.current != null && Keyboard.current.anyKey.wasPressedThisFrame)
         {
             icon.sprite = keyboardImages[currentIndex];
         }
@@ -80,10 +80,10 @@ public class TutorialPrompt : MonoBehaviour
     {
         switch (change)
         {
-            case InputDeviceChange.Added:
+            case InputDeviceChange.Added when device is Gamepad:
                 icon.sprite = controllerImages[currentIndex];
                 break;
-            case InputDeviceChange.Removed:
+            case InputDeviceChange.Removed when device is Gamepad && Gamepad.current == null:
                 icon.sprite = keyboardImages[currentIndex];
                 break;
         }

@@ -212,7 +212,8 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>One fixed step: move dynamic bodies, separate them from solid colliders, then send contact messages.</summary>
+        /// <summary>One fixed step: move dynamic bodies and separate them from solid colliders, move kinematic ones by their
+        /// velocity, then send contact messages.</summary>
         internal static void Simulate()
         {
             float dt = Time.fixedDeltaTime;
@@ -222,9 +223,8 @@ namespace UnityEngine
 
             foreach (Rigidbody2D body in Host.Live<Rigidbody2D>())
             {
-                if (body.bodyType != RigidbodyType2D.Dynamic) continue;
                 Integrate(body, dt);
-                Separate(body, colliders, bodyOf);
+                if (body.bodyType == RigidbodyType2D.Dynamic) Separate(body, colliders, bodyOf);
             }
 
             // Messages may disable, move or destroy things: gather the state first, then send.

@@ -47,6 +47,13 @@ public class LevelTests : GameTest
         Host.Run(1.5f);
         Assert.True(gem == null);
         Assert.Equal((1, 1, "x1"), (StoredValues.gems, GemCounter.Instance.gemCount, Named("GemText").GetComponent<TextMeshProUGUI>().text));
+        // Two more gems, the second 0.2 s after the first: its tween starts while the first one's runs, and both end
+        // on the counter's own size.
+        Host.Call(GemCounter.Instance, "IncreaseCounter", 1);
+        Host.Run(0.2f);
+        Host.Call(GemCounter.Instance, "IncreaseCounter", 1);
+        Host.Run(3f);
+        Assert.Equal(("x3", 36f), (Named("GemText").GetComponent<TextMeshProUGUI>().text, Named("GemText").GetComponent<TextMeshProUGUI>().fontSize));
         Assert.Empty(Host.errors);
     }
 
@@ -303,10 +310,12 @@ public class LevelTests : GameTest
         Host.Run(0.9f);
         Assert.InRange(slash.color.a, 0.1f, 0.9f);   // and fade
         InputSystem.RemoveDevice(spare);
+        Assert.Equal("Controller", pc.bindingMask.Value.groups);   // a gamepad is still there
+        InputSystem.RemoveDevice(pad);
         Assert.Equal("Keyboard", pc.bindingMask.Value.groups);
-        Host.Press(pad.buttonSouth);
+        Tap(Key.Space);
         Host.Run(0.3f);
-        Assert.Equal(0.9f, Body.position.y, 0.01f);   // a gamepad button does nothing
+        Assert.True(Body.position.y > 1.5f);   // the keys work again
     }
 
     [Fact]

@@ -78,6 +78,11 @@ public class MenuTests : GameTest
         Host.Call(splash, "ChangeScene");
         Host.Step();
         Assert.Equal("MainMenu", Scene());
+        Click(Column + "Button_Options");   // windowed: the fullscreen checkbox opens unchecked
+        Host.Step();
+        Checkbox checkbox = At("OptionsPanel/Panel/Fullscreen").GetComponent<Checkbox>();
+        Assert.False(checkbox.GetIsChecked());
+        Assert.True(checkbox.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("NormalUnchecked"));
         Assert.Empty(Host.errors);
     }
 

@@ -98,6 +98,13 @@ public class PlayerTests : GameTest
         Assert.True(block.GetComponent<BoxCollider2D>().enabled && block.GetComponent<SpriteRenderer>().enabled);
         Assert.Equal(Named("SP1").transform.position, point.position);
         Assert.Equal(0f, Mathf.DeltaAngle(0, handle.localEulerAngles.z), 1);
+        // A switching grapple whose first point is the lower one: its path lies along the line between the points.
+        GameObject sloped = Obj("Sloped", 0, 0);
+        SpriteRenderer path = Obj("SlopedPath", 0, 0, sloped.transform).AddComponent<SpriteRenderer>();
+        Scenes.Add<SwitchingGrapple>(sloped, ("grapplePoint", Obj("SlopedPoint", 0, 0).transform), ("path", path),
+            ("point1", Obj("Low", 2, -1).transform), ("point2", Obj("High", -2, 1).transform));
+        Host.Step();
+        Assert.Equal(-26.57f, Mathf.DeltaAngle(0, path.transform.eulerAngles.z), 1);
         Assert.Empty(Host.errors);
     }
 
