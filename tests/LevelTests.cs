@@ -53,7 +53,8 @@ public class LevelTests : GameTest
         Host.Run(0.2f);
         Host.Call(GemCounter.Instance, "IncreaseCounter", 1);
         Host.Run(3f);
-        Assert.Equal(("x3", 36f), (Named("GemText").GetComponent<TextMeshProUGUI>().text, Named("GemText").GetComponent<TextMeshProUGUI>().fontSize));
+        TextMeshProUGUI text = Named("GemText").GetComponent<TextMeshProUGUI>();
+        Assert.Equal(("x3", 36f), (text.text, text.fontSize));
         Assert.Empty(Host.errors);
     }
 
