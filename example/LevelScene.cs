@@ -106,7 +106,7 @@ public static partial class Scenes
         Add<Rigidbody2D>(whip, ("isKinematic", true));
         Add<Whip>(player, ("whipCollider", Box(whip, 3, 1, true)), ("whipTime", 0.3f), ("whipOffset", new Vector2(1.5f, 0.5f)),
             ("whipLength", 3f), ("preventThroughWall", true));
-        Add<Swing>(player, ("dampingInfluence", 0.5f));
+        Add<Swing>(player, ("dampingInfluence", 0.5f), ("dampingFactor", 1f / 60));
         Add<PlayerDeath>(player, ("deathPauseTime", 0.3f), ("playerKnockbackAmount", new Vector2(3, 8)), ("deathAngularVel", 360f),
             ("fadeInDelay", 0.2f), ("fadeOutDelay", 0.3f), ("respawnTime", 1f), ("restoreControlsTime", 0.3f), ("respawnParticles", respawn));
         player.AddComponent<OneWayHolder>();

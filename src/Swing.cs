@@ -220,7 +220,7 @@ public class Swing : MonoBehaviour
     {
         if ((onLeftWhenPeaked && !OnLeft()) || (!onLeftWhenPeaked && OnLeft()))
         {
-            gravitationalForce -= manipulatedAccerlationFactor * Time.deltaTime + (dampingInfluence / dampingFactor);
+            gravitationalForce -= manipulatedAccerlationFactor * Time.deltaTime + (dampingInfluence / dampingFactor) * Time.deltaTime;
         }
         else
         {
