@@ -79,7 +79,7 @@ public class Swing : MonoBehaviour
 
             Debug.Log(theta);
             
-            if (((0.017453292f * theta - 0.017453292f * previousTheta) / Time.deltaTime - previousAngularVel) <= epsilon && manipulatedAccerlationFactor < 50 && Mathf.Approximately(theta, -90))
+            if (((Mathf.Deg2Rad * theta - Mathf.Deg2Rad * previousTheta) / Time.deltaTime - previousAngularVel) <= epsilon && manipulatedAccerlationFactor < 50 && Mathf.Approximately(theta, -90))
             {
                 manipulatedAccerlationFactor = 1;
                 float x = currentGrapplePoint.transform.position.x + Mathf.Cos(-1.57079633f) * distanceFromPoint;
@@ -87,7 +87,7 @@ public class Swing : MonoBehaviour
                 Player.Instance.transform.position = new Vector2(x, y);
             }
 
-            previousAngularVel = (0.017453292f * theta - 0.017453292f * previousTheta) / Time.deltaTime;
+            previousAngularVel = (Mathf.Deg2Rad * theta - Mathf.Deg2Rad * previousTheta) / Time.deltaTime;
         }
         else if (launching && Player.Instance.Grounded())
         {
@@ -160,8 +160,8 @@ public class Swing : MonoBehaviour
             Player.Instance.pc.Main.Movement.Enable();
 
             //Tangential velocity: angular speed (counterclockwise positive) times the radius
-            float angularVel = (onLeftWhenPeaked ? gravitationalForce : -gravitationalForce) * 0.017453292f;
-            Vector2 tangent = new Vector2(-Mathf.Sin(theta * 0.017453292f), Mathf.Cos(theta * 0.017453292f));
+            float angularVel = (onLeftWhenPeaked ? gravitationalForce : -gravitationalForce) * Mathf.Deg2Rad;
+            Vector2 tangent = new Vector2(-Mathf.Sin(theta * Mathf.Deg2Rad), Mathf.Cos(theta * Mathf.Deg2Rad));
             playerRb.velocity = tangent * angularVel * distanceFromPoint;
             launching = true;
         }
@@ -245,8 +245,8 @@ public class Swing : MonoBehaviour
         else
             theta -= gravitationalForce * Time.deltaTime;
 
-        float x = currentGrapplePoint.transform.position.x + Mathf.Cos(theta * 0.017453292f) * distanceFromPoint;
-        float y = currentGrapplePoint.transform.position.y + Mathf.Sin(theta * 0.017453292f) * distanceFromPoint;
+        float x = currentGrapplePoint.transform.position.x + Mathf.Cos(theta * Mathf.Deg2Rad) * distanceFromPoint;
+        float y = currentGrapplePoint.transform.position.y + Mathf.Sin(theta * Mathf.Deg2Rad) * distanceFromPoint;
         Player.Instance.transform.position = new Vector2(x, y);
 
         gravitationalForceLastFrame = gravitationalForce;
