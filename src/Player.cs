@@ -262,11 +262,10 @@ public class Player : MonoBehaviour
         //Is swinging should never happen, but is a safety check            
         if (disableGroundCheck || Swing.Instance.isSwinging || playerIsHit)
         {
-            Array.Clear(this.contacts, 0, this.contacts.Length);
+            Array.Clear(contacts, 0, contacts.Length);
             return false;
         }
-        Collider2D[] contacts = Physics2D.OverlapBoxAll((Vector2)transform.position + groundCheckOffset, groundCheckSize, 0f, collisionMask);
-        this.contacts = contacts;
+        contacts = Physics2D.OverlapBoxAll((Vector2)transform.position + groundCheckOffset, groundCheckSize, 0f, collisionMask);
         return contacts.Length != 0;
     }
 
