@@ -74,7 +74,7 @@ public class InputSwitcher : MonoBehaviour
         if (Time.timeScale < 1)
             yield break;
 
-        Color clr = ctlKeyboard.GetComponent<Image>().color 
+        ctlKeyboard.GetComponent<Image>().color 
             = ctlController.GetComponent<Image>().color 
             = ctlSlash.GetComponent<Image>().color 
             = Color.white;
@@ -85,14 +85,14 @@ public class InputSwitcher : MonoBehaviour
         while (timer < controlsFadeOutTime)
         {
             timer += Time.deltaTime;
-            clr = ctlKeyboard.GetComponent<Image>().color 
+            ctlKeyboard.GetComponent<Image>().color 
                 = ctlController.GetComponent<Image>().color 
                 = ctlSlash.GetComponent<Image>().color 
                 = Color.Lerp(Color.white, Color.clear, timer/controlsFadeOutTime);
             yield return null;
         }
 
-        clr = ctlKeyboard.GetComponent<Image>().color 
+        ctlKeyboard.GetComponent<Image>().color 
             = ctlController.GetComponent<Image>().color 
             = ctlSlash.GetComponent<Image>().color 
             = Color.clear;
@@ -108,18 +108,16 @@ public class InputSwitcher : MonoBehaviour
             corrCtls = null;
         }
 
-        Color clr;
-
         if (makeVisible)
         {
-            clr = ctlKeyboard.GetComponent<Image>().color 
+            ctlKeyboard.GetComponent<Image>().color 
             = ctlController.GetComponent<Image>().color 
             = ctlSlash.GetComponent<Image>().color 
             = Color.white;
         }
         else
         {
-            clr = ctlKeyboard.GetComponent<Image>().color 
+            ctlKeyboard.GetComponent<Image>().color 
             = ctlController.GetComponent<Image>().color 
             = ctlSlash.GetComponent<Image>().color 
             = Color.clear;
