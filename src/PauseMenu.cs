@@ -135,10 +135,10 @@ public class PauseMenu : MonoBehaviour
             //Set default selected to the resume button
             eventSystem.SetSelectedGameObject(resumeButton);
 
-            float _placeholder = -60f;
-            AudioManager.Instance.mixer.GetFloat("SFX", out _placeholder);
+            float sfxVolume = -60f;
+            AudioManager.Instance.mixer.GetFloat("SFX", out sfxVolume);
 
-            AudioManager.Instance.mixer.SetFloat("SFX_Looping", _placeholder);
+            AudioManager.Instance.mixer.SetFloat("SFX_Looping", sfxVolume);
             AudioManager.Instance.mixer.SetFloat("Music", originalMusicVolume);
         }
     }
@@ -169,10 +169,10 @@ public class PauseMenu : MonoBehaviour
         //Unfreeze time
         Time.timeScale = 1;
 
-        float _placeholder = -60f;
-        AudioManager.Instance.mixer.GetFloat("SFX", out _placeholder);
+        float sfxVolume = -60f;
+        AudioManager.Instance.mixer.GetFloat("SFX", out sfxVolume);
 
-        AudioManager.Instance.mixer.SetFloat("SFX_Looping", _placeholder);
+        AudioManager.Instance.mixer.SetFloat("SFX_Looping", sfxVolume);
         AudioManager.Instance.mixer.SetFloat("Music", originalMusicVolume);
     }
 

@@ -50,11 +50,11 @@ public class PlayerArt : MonoBehaviour
             if (Swing.Instance.isSwinging)
             {
 
-                var uiActions = Player.Instance.pc.Main;
+                var mainActions = Player.Instance.pc.Main;
                 //Gets the arrow key direction. This directions is multiplicative with where the player is located relative to the pivot
                 //If the player is on the right side of the pivot and the direction ends up being -1 (left), the player flips
                 //The same logic applies for the left hand side of the pivot, but multiplied by -1. This direction should be positive.
-                float value = uiActions.Swing.ReadValue<float>();
+                float value = mainActions.Swing.ReadValue<float>();
                 value = Player.NormalizeInput(value);
                 if (!facingLeft)
                     anim.SetInteger("SwingDirection", (int)value);
@@ -67,8 +67,8 @@ public class PlayerArt : MonoBehaviour
             }
             else
             {
-                var uiActions = Player.Instance.pc.Main;
-                float value = uiActions.Movement.ReadValue<float>();
+                var mainActions = Player.Instance.pc.Main;
+                float value = mainActions.Movement.ReadValue<float>();
 
                 //Normalize the values to whole numbers due to the multiplier in the arrow keys (GetAxis used in legacy)
                 value = Player.NormalizeInput(value);

@@ -27,9 +27,9 @@ public class SwitchingGrapple : MonoBehaviour
     private void Start()
     {
         float magn = Vector2.Distance(point1.position, point2.position);
-        Vector2 mainVector = new Vector2((point1.position.x + point2.position.x) / 2, (point1.position.y + point2.position.y) / 2);
+        Vector2 midpoint = new Vector2((point1.position.x + point2.position.x) / 2, (point1.position.y + point2.position.y) / 2);
         path.size = new Vector2(magn + additionalLength, path.size.y);
-        path.transform.position = mainVector;
+        path.transform.position = midpoint;
         path.transform.eulerAngles = Vector3.forward * Vector2.SignedAngle(Vector2.right, point1.position - point2.position);
 
         initialPos = point1.position;
