@@ -14,7 +14,7 @@ public class TickSlider : MonoBehaviour
 
     void Start()
     {
-        ticks.fillAmount = (float)currentFill / (float)maxFill;
+        ticks.fillAmount = (float)currentFill / maxFill;
     }
 
     // fills next bar
@@ -24,7 +24,7 @@ public class TickSlider : MonoBehaviour
 
         currentFill = Mathf.Clamp(currentFill, 0, maxFill);
 
-        ticks.fillAmount = (float)currentFill / (float)maxFill;
+        ticks.fillAmount = (float)currentFill / maxFill;
     }
 
     // empties next bar
@@ -34,7 +34,7 @@ public class TickSlider : MonoBehaviour
 
         currentFill = Mathf.Clamp(currentFill, 0, maxFill);
 
-        ticks.fillAmount = (float)currentFill / (float)maxFill;
+        ticks.fillAmount = (float)currentFill / maxFill;
     }
 
     // returns value of current fill
@@ -48,6 +48,6 @@ public class TickSlider : MonoBehaviour
     {
         currentFill = Mathf.Clamp(val, 0, maxFill);
 
-        ticks.fillAmount = (float)currentFill / (float)maxFill;
+        ticks.fillAmount = (float)currentFill / maxFill;
     }
 }
