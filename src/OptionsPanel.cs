@@ -186,8 +186,8 @@ public class OptionsPanel : MonoBehaviour
     //Restores the default options...
     public void RestoreDefaults()
     {
-        musicSlider.SetValue(7);
-        sfxSlider.SetValue(10);
+        musicSlider.SetValue(StoredValues.defaultOptions.musicVolume);
+        sfxSlider.SetValue(StoredValues.defaultOptions.sfxVolume);
 
         AudioManager.Instance.mixer.SetFloat("Music", Mathf.Log10(StoredValues.defaultOptions.musicVolume / 10f) * 20);
         AudioManager.Instance.mixer.SetFloat("SFX", Mathf.Log10(StoredValues.defaultOptions.sfxVolume / 10f) * 20);
