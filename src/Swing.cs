@@ -79,7 +79,8 @@ public class Swing : MonoBehaviour
 
             Debug.Log(theta);
             
-            if (((Mathf.Deg2Rad * theta - Mathf.Deg2Rad * previousTheta) / Time.deltaTime - previousAngularVel) <= epsilon && manipulatedAccerlationFactor < 50 && Mathf.Approximately(theta, -90))
+            float angularVel = (Mathf.Deg2Rad * theta - Mathf.Deg2Rad * previousTheta) / Time.deltaTime;
+            if ((angularVel - previousAngularVel) <= epsilon && manipulatedAccerlationFactor < 50 && Mathf.Approximately(theta, -90))
             {
                 manipulatedAccerlationFactor = 1;
                 float x = currentGrapplePoint.transform.position.x + Mathf.Cos(-1.57079633f) * distanceFromPoint;
@@ -87,7 +88,7 @@ public class Swing : MonoBehaviour
                 Player.Instance.transform.position = new Vector2(x, y);
             }
 
-            previousAngularVel = (Mathf.Deg2Rad * theta - Mathf.Deg2Rad * previousTheta) / Time.deltaTime;
+            previousAngularVel = angularVel;
         }
         else if (launching && Player.Instance.Grounded())
         {
